@@ -1,0 +1,12 @@
+namespace GallaVo.ObroRio
+{
+    public enum ADMIN_FIELD
+    {
+        Heartbeat,
+        MailServer,
+        EmailFrom,
+        MailUserName,
+        MailUserPassword,
+        SMTPPort
+    }
+}

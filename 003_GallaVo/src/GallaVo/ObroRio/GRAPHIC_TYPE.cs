@@ -1,0 +1,8 @@
+namespace GallaVo.ObroRio
+{
+    public enum GRAPHIC_TYPE
+    {
+        BMP = 0,
+        NA = 7
+    };
+}

@@ -1,0 +1,10 @@
+namespace GallaVo.ObroRio
+{
+    public enum JOB_DATE
+    {
+        StartDate,
+        CompleteDate,
+        DeleteDate,
+        StatusDate
+    }
+}
