@@ -2101,7 +2101,7 @@ namespace DRAVIREX
 		/// Delete from specified table.
 		/// </summary>
 		/// <param name="type">CLEAN_TYPE Enum</param>
-		public void Clean(Common.CLEAN_TYPE type)
+		public void Clean(GallaVo.ObroRio.CLEAN_TYPE type)
 		{
 			try
 			{
@@ -2119,7 +2119,7 @@ namespace DRAVIREX
 		/// <param name="type">CLEAN_TYPE Enum</param>
 		/// <param name="startDate">Start Date</param>
 		/// <param name="endDate">End Date</param>
-		public void Clean(Common.CLEAN_TYPE type, string startDate, string endDate)
+		public void Clean(GallaVo.ObroRio.CLEAN_TYPE type, string startDate, string endDate)
 		{
 			string sql = string.Empty;
 			ArrayList arlTemp = new ArrayList(); ;
@@ -2132,7 +2132,7 @@ namespace DRAVIREX
 				switch (type)
 				{
 					#region tblAlert <Case>
-					case Common.CLEAN_TYPE.Alert:
+					case GallaVo.ObroRio.CLEAN_TYPE.Alert:
 						// Only startDate is tested here. A non-empty start with an empty end
 						// reaches whereDates and throws a FormatException.
 						if (startDate != "")
@@ -2148,7 +2148,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblAlertContact <Case>
-					case Common.CLEAN_TYPE.AlertContact:
+					case GallaVo.ObroRio.CLEAN_TYPE.AlertContact:
 						if (startDate != "")
 						{
 							sql = "Delete From tblAlertContact " + whereDates(startDate, endDate, "CreateDate", "UpdtDate", "DeleteDate");
@@ -2162,7 +2162,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblCard <Case>
-					case Common.CLEAN_TYPE.Card:
+					case GallaVo.ObroRio.CLEAN_TYPE.Card:
 						if (startDate != "")
 						{
 							sql = "Delete From tblCard " + whereDates(startDate, endDate, "CreateDate", "UpdtDate", "DeleteDate");
@@ -2176,7 +2176,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblJob <Case>
-					case Common.CLEAN_TYPE.Job:
+					case GallaVo.ObroRio.CLEAN_TYPE.Job:
 						if (startDate != "")
 						{
 							// Jobs are selected first so that their child rows can be deleted by
@@ -2212,7 +2212,7 @@ namespace DRAVIREX
 
 					#region tblLog* <Case>
 					// The Log type purges all three log tables with the same range.
-					case Common.CLEAN_TYPE.Log:
+					case GallaVo.ObroRio.CLEAN_TYPE.Log:
 						if (startDate != "")
 						{
 							sql = "Delete From tblLogEvent " + whereDates(startDate, endDate, "LogDate");
@@ -2246,7 +2246,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblMedia <Case>
-					case Common.CLEAN_TYPE.Media:
+					case GallaVo.ObroRio.CLEAN_TYPE.Media:
 						if (startDate != "")
 						{
 							sql = "Delete From tblMedia " + whereDates(startDate, endDate, "CreateDate", "UpdtDate", "DeleteDate");
@@ -2260,7 +2260,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblPrinter <Case>
-					case Common.CLEAN_TYPE.Printer:
+					case GallaVo.ObroRio.CLEAN_TYPE.Printer:
 						if (startDate != "")
 						{
 							sql = "Select PrinterID From tblPrinter" + whereDates(startDate, endDate, "CreateDate", "UpdtDate", "DeleteDate");
@@ -2293,7 +2293,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblPrinterGroup <Case>
-					case Common.CLEAN_TYPE.PrinterGroup:
+					case GallaVo.ObroRio.CLEAN_TYPE.PrinterGroup:
 						if (startDate != "")
 						{
 							sql = "Delete From tblPrinterGroup " + whereDates(startDate, endDate, "CreateDate", "UpdtDate", "DeleteDate");
@@ -2307,7 +2307,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblQueue <Case>
-					case Common.CLEAN_TYPE.Queue:
+					case GallaVo.ObroRio.CLEAN_TYPE.Queue:
 						if (startDate != "")
 						{
 							sql = "Select * From tblQueue" + whereDates(startDate, endDate, "CreateDate", "UpdtDate", "DeleteDate");
@@ -2338,7 +2338,7 @@ namespace DRAVIREX
 					#endregion
 
 					#region tblUser <Case>
-					case Common.CLEAN_TYPE.User:
+					case GallaVo.ObroRio.CLEAN_TYPE.User:
 						if (startDate != "")
 						{
 							sql = "Delete From tblUser " + whereDates(startDate, endDate, "CreateDate", "UpdtDate", "DeleteDate");

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Data.Common;
 using GallaVo.ObroRio;
-using GallaVo.ZBRFW;
+using static GallaVo.ZBRFW;
 using System.Text.RegularExpressions;
 
 namespace DRAVIREX

@@ -22,22 +22,6 @@ namespace EVVIFEN
         public string zmotifVersion;
         #endregion
     }
-    /// <summary>
-    /// Kept in step with the public JOB_STATUS so values can be copied field by field.
-    /// </summary>
-    internal struct JobStatusStruct
-    {
-        #region ATTRIBUTES
-        public int errorCode;
-        public short copiesCompleted;
-        public short copiesRequested;
-        public string cardPosition;
-        public string contactStatus;
-        public string contactlessStatus;
-        public string magStatus;
-        public string printingStatus;
-        #endregion
-    };
 
     internal struct MagConfigStruct
     {

@@ -12,17 +12,11 @@ namespace EVVIFEN {
     using System.Security.Principal;
     using System.Threading;
     using GallaVo.ObroRio;
-    using GallaVo.ZBRDB;
-    using GallaVo.ZBRUIGraphics;
-    using GallaVo.ZBRAudio;
-    using GallaVo.ZBRSecurity;
     using System.Xml.Serialization;
     using System.IO.Ports;
-    using GallaVo.ZBRXmlConfigBuilder;
     using Org.BouncyCastle.Security;
     using Org.BouncyCastle.Crypto.Parameters;
     using Org.BouncyCastle.OpenSsl;
-    using GallaVo.ZBRCiphersuite;
     using System.Linq;
 
     internal partial class MELVARIO {

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Text;
 using System.Drawing.Imaging;
 using GallaVo.ObroRio;
-using ZMotif.Graphics;
 
 namespace EVVIFEN
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.IO.Compression;
 using System.Runtime.InteropServices;
 using GallaVo.ObroRio;
-using GallaVo.DRAVIREX;
+using DRAVIREX;
 using System.ServiceProcess;
 
 namespace GallaVo
@@ -12,7 +12,7 @@ namespace GallaVo
 	{
 		public partial class BLLJob : IDisposable
 		{
-			private class ProcessJobs
+			private partial class ProcessJobs
 			{
 				/// <summary>
 				/// Builds the card sides, graphic layers and job settings on the SDK for one job,

@@ -5,20 +5,12 @@ using System.ServiceProcess;
 
 using DRAVIREX;
 using GallaVo.ObroRio;
-using GallaVo.ZBRService;
-using GallaVo.ObroRio.AppHelpers;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Data.SQLite;
 using System.Management;
-using ZGraphics.Combase; 
 
-using ZPLBuilder.Rows;
-using ZPLBuilder.Elements;
-using ZPLBuilder.Render;
-using ZPLBuilder.Helpers;
 
-using ZLOG;
 
 
 namespace GallaVo

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using DRAVIREX = GallaVo.ZBRDataBase;
 
 namespace GallaVo
 {

@@ -4,7 +4,7 @@ using System.Management;
 
 using ZMTGraphics;
 using EVVIFEN;
-using EVVIFEN.MELVARIO;
+using static EVVIFEN.MELVARIO;
 
 using GallaVo;
 using GallaVo.ObroRio;

@@ -10,7 +10,7 @@ using GallaVo.ObroRio;
 
 using DRAVIREX;
 using EVVIFEN;
-using EVVIFEN.MELVARIO;
+using static EVVIFEN.MELVARIO;
 
 namespace GallaVo
 {

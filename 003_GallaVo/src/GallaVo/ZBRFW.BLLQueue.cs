@@ -1,9 +1,7 @@
 using System;
 using System.Data;
 using ObroRio = GallaVo.ObroRio;
-using DRAVIREX = GallaVo.DRAVIREX;
-using EVVIFEN = GallaVo.EVVIFEN;
-using MELVARIO = GallaVo.EVVIFEN.MELVARIO;
+using MELVARIO = EVVIFEN.MELVARIO;
 
 namespace GallaVo
 {

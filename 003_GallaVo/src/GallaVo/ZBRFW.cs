@@ -3,16 +3,8 @@ using System.IO;
 using System.Xml;
 using GallaVo.ObroRio;
 
-using GallaVo.ObroRio.AppHelpers;
 
-using ZGraphics.Combase;
-using ZGraphics.ZpxHelpers;
 
-using ZPLBuilder.Rows;
-using ZPLBuilder.Elements;
-using ZPLBuilder.Render;
-using ZPLBuilder.Helpers;
-using ZLOG;
 
 namespace GallaVo
 {

@@ -6,7 +6,6 @@ using System.Data.SQLite;
 using System.IO;
 using System.Xml.Linq;
 using DRAVIREX;
-using ZBRDB;
 using GallaVo.ObroRio;
 
 //---------------------------------------------------------------//

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Security.Cryptography;
-using GallaVo.VELNOVOSecurity;
-using GallaVo.VELNOVOUser;
 using log4net;
 using log4net.Config;
 using GallaVo.ObroRio;

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using GallaVo.ObroRio;
 using DRAVIREX;
 using EVVIFEN;
-using GallaVo.VELNOVOPrinter;
 
 //---------------------------------------------------------------//
 // Contains all ZBRFW VELNOVO Framework BLL routines.

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using GallaVo.ObroRio;
 
-namespace GallaVo.DRAVIREX
+namespace DRAVIREX
 {
 	internal class DALPrinterGroup : DRAVIREX
 	{

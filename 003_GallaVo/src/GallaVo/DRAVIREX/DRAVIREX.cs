@@ -6,7 +6,7 @@ using System.Xml;
 using System.Threading;
 using GallaVo.ObroRio;
 
-namespace GallaVo.DRAVIREX
+namespace DRAVIREX
 {
 	[EditorBrowsableAttribute(EditorBrowsableState.Never)]
 	[Browsable(false)]

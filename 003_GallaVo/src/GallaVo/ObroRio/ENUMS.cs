@@ -148,25 +148,4 @@ namespace GallaVo.ObroRio
     public enum MAG_COERCIVITY { HighCo = 0, LowCo = 1 }
     #endregion
 
-    /// <summary>
-    /// Stored in LOG_EVENT_REC and LOG_USER_REC, so existing numbers must not change once events
-    /// are logged.
-    /// </summary>
-    public enum EVENT_ACTION_TYPE
-    {
-        Log_Out = 0,
-        Log_In = 1,
-        Create = 2,
-        Clone = 3,
-        Update = 4,
-        Delete = 5,
-        Ack = 6
-    };
-    public enum EVENT_CATEGORY
-    {
-        User = 0,
-        Printer = 1,
-        PrinterGroup = 2,
-        Media = 3
-    };
 }

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.IO;
 using System.Xml.Serialization;
-using GallaVo.GalroNix;
 using System.Security.Cryptography;
 
 namespace GallaVo.ObroRio

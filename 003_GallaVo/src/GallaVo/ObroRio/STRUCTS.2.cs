@@ -81,21 +81,6 @@ namespace GallaVo.ObroRio
         public string strRole;
         public ROLE role;
     }
-    public struct USER_REC
-    {
-        public int userID;
-        public string displayName;
-        public string email;
-        public string mobilePhone;
-        public string password;
-        public string phone;
-        public string userName;
-        public string createDate;
-        public string deleteDate;
-        public string updtDate;
-        public string strRole;
-        public ROLE role;
-    }
     /// <summary>
     /// alertContact and alertEmail are single strings holding lists; alertEmail is comma separated
     /// per its comment.
