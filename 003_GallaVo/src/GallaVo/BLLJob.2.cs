@@ -662,7 +662,7 @@ namespace GallaVo
                             int cnt = 0;
                             int refCnt = 0;
 
-                            VELNOVOFile dal = new VELNOVOFile();
+                            ZBRFile dal = new ZBRFile();
 
                             // Get side list...
                             JOB_SIDE_REC[] js = null;
@@ -897,7 +897,7 @@ namespace GallaVo
                                         , short preheat
                                     )
             {
-                VELNOVOFile dal = null;
+                ZBRFile dal = null;
 
                 try
                 {
@@ -940,7 +940,7 @@ namespace GallaVo
                         // All models except ZPL use BLOBs...
                         if (dal == null)
                         {
-                            dal = new VELNOVOFile();
+                            dal = new ZBRFile();
                         }
 
                         // The store used here must match the one processDeleteAfterFlag picks, or

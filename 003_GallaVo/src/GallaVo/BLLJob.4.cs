@@ -21,7 +21,7 @@ namespace GallaVo
 				/// </summary>
 				private void buildPrintJob(string printerAlias, int zpsActionID, EVVIFEN.IZBRSDK sdk, ref ObroRio.JOB_REC jobRec, ref bool isGraphic)
 				{
-					VELNOVOFile velnovoFile = null;
+					ZBRFile velnovoFile = null;
 
 					try
 					{
@@ -86,11 +86,11 @@ namespace GallaVo
 
 											foreach (ObroRio.JOB_DATA_REC dataRec in jobDataRec)
 											{
-												// One VELNOVOFile is created lazily and shared by
+												// One ZBRFile is created lazily and shared by
 												// every side and layer of this job.
 												if (velnovoFile == null)
 												{
-													velnovoFile = new ZBRFW.VELNOVOFile();
+													velnovoFile = new ZBRFW.ZBRFile();
 												}
 
 												sdk.SetDataDirectory = velnovoFile.GetDataDirectory;

@@ -220,10 +220,9 @@ namespace GallaVo
                             // waits for the reply.
                             sw.AutoFlush = true;
                             sw.WriteLine(String.Format("pollinterval:{0}", interval));
-                            // The reader is disposed inside the writer, and both close the shared
-                            // pipe stream; the writer's later dispose then runs on a stream that
-                            // is already closed.
-                            using (var sr = new System.IO.StreamReader(pipeClient))
+                            // The reader leaves the pipe open, so the writer's dispose can still
+                            // flush before it closes the pipe.
+                            using (var sr = new System.IO.StreamReader(pipeClient, System.Text.Encoding.UTF8, true, 1024, true))
                             {
                                 string response = sr.ReadLine(); //"Success" expected
                                 // Any reply other than exactly "Success", including null when the
@@ -265,7 +264,7 @@ namespace GallaVo
                         {
                             sw.AutoFlush = true;
                             sw.WriteLine(String.Format("snmptimeout:{0}", timeout));
-                            using (var sr = new System.IO.StreamReader(pipeClient))
+                            using (var sr = new System.IO.StreamReader(pipeClient, System.Text.Encoding.UTF8, true, 1024, true))
                             {
                                 string response = sr.ReadLine(); //"Success" expected
                                 if (response != "Success")
@@ -305,7 +304,7 @@ namespace GallaVo
                         {
                             sw.AutoFlush = true;
                             sw.WriteLine(String.Format("snmpretries:{0}", retries));
-                            using (var sr = new System.IO.StreamReader(pipeClient))
+                            using (var sr = new System.IO.StreamReader(pipeClient, System.Text.Encoding.UTF8, true, 1024, true))
                             {
                                 string response = sr.ReadLine(); //"Success" expected
                                 if (response != "Success")
@@ -348,7 +347,7 @@ namespace GallaVo
                             // A colon inside printerAlias or oid would break the colon-separated
                             // command format.
                             sw.WriteLine(String.Format("snmpget:{0}:{1}", printerAlias, oid)); 
-                            using (var sr = new System.IO.StreamReader(pipeClient))
+                            using (var sr = new System.IO.StreamReader(pipeClient, System.Text.Encoding.UTF8, true, 1024, true))
                             {
                                 string response = sr.ReadLine();
                                 //on error, variable is overwritted with error code                                

@@ -244,10 +244,10 @@ namespace GallaVo
             /// </summary>
             private static string fileInFolder(string folder, string name, string extension)
             {
-                string filename = String.Format("{0}\\{1}{2}", folder, name, extension);
+                string filename = String.Format("{0}{3}{1}{2}", folder, name, extension, Path.DirectorySeparatorChar);
                 // The trailing separator keeps a sibling folder that shares the prefix, such as
                 // "data2" beside "data", from passing the StartsWith test.
-                string baseFull = Path.GetFullPath(folder + "\\");
+                string baseFull = Path.GetFullPath(folder + Path.DirectorySeparatorChar);
                 if (!baseFull.EndsWith(Path.DirectorySeparatorChar.ToString()))
                     baseFull += Path.DirectorySeparatorChar;
                 string fullName = Path.GetFullPath(filename);
