@@ -20,6 +20,30 @@ namespace EVVIFEN {
     using System.Linq;
 
     internal partial class MELVARIO {
+        internal static byte[] _d = new byte[] { 0x00, 0x00, 0x00, 0x00 };
+        internal static byte[] q = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+
+        /// <summary>
+        /// Progress of every Series 3 and 7/8 print job of this process, by action ID. The job's
+        /// runner writes it; GetJobStatus, CancelJob and the job count read it.
+        /// </summary>
+        private static readonly SafeDictionary<int, JobStatus> jobStatusStack = new SafeDictionary<int, JobStatus>();
+
+        private class JobStatus {
+            public string ipAddress = string.Empty;
+            public string status = string.Empty;
+            public int errorCode;
+            public bool jobStarted, jobComplete, jobCancelled, readStatus;
+            public AutoResetEvent cancelEvent;
+        }
+
+        private enum eSIDE { FRONT = 0, BACK = 1 }
+        /// <summary>
+        /// Layer print types, the values of PRINT_TYPE.
+        /// </summary>
+        private enum eREQ { REQ_COLOR = 0, REQ_MONO = 2 }
+        private enum eKConv { DIFF = 0, HALF = 1, K = 2, K_TAC = 3 }
+
         public partial class Z3SDK: IZBRSDK, IDisposable {
             #region PrintJob object
             private partial class SendZXP3PrintJob {
@@ -175,7 +199,7 @@ namespace EVVIFEN {
 
                     try {
                         string registryPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString();
-                        string zxpPath = String.Format(@"{0}\Zebra Technologies\Enterprise\ZXP\Common", registryPath);
+                        string zxpPath = String.Format(@"{0}\Fabrikam Labs\Enterprise\ZXP\Common", registryPath);
                         string lutsFilePath = String.Format(@"{0}\LUTS.txt", zxpPath);
                         string lutsKDFilePath = String.Format(@"{0}\LUTSKD.txt", zxpPath);
                         string processParamsFilePath = String.Format(@"{0}\ProcessParams.txt", zxpPath);

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Net.Sockets;
 using System.Runtime;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
@@ -16,6 +17,196 @@ namespace EVVIFEN
         {
             private partial class SendZXP3PrintJob
             {
+                #region job
+                private readonly string ipAddr;
+                private readonly int actionID;
+                private readonly JOBDATA[] jobData;
+                private readonly int copies;
+                private readonly string trk1Data, trk2Data, trk3Data;
+                private Socket sock;
+                private Mutex _mutex;
+                private Mutex _rasterMutex;
+
+                /// <summary>
+                /// How long a job waits for the printer while a connection or another job holds it.
+                /// </summary>
+                private const int printerWaitTime = 60000;
+
+                public SendZXP3PrintJob(string ipAddr, int actionID, JOBDATA[] jobData, int copies, string track1, string track2, string track3)
+                {
+                    this.ipAddr = ipAddr;
+                    this.actionID = actionID;
+                    this.jobData = jobData;
+                    this.copies = copies;
+                    trk1Data = track1;
+                    trk2Data = track2;
+                    trk3Data = track3;
+                }
+
+                /// <summary>
+                /// The command channel on a connection that is already open, for Z3SDK's own calls.
+                /// </summary>
+                internal static void Command(Socket sock, string ipAddr, string command, out string respData, out int err)
+                {
+                    SendZXP3PrintJob channel = new SendZXP3PrintJob(ipAddr, 0, null, 0, null, null, null);
+                    channel.sock = sock;
+                    channel.sendCommand(command, out respData, true, out err);
+                }
+
+                /// <summary>
+                /// Runs on the thread pool. It waits for the printer, rasterizes the sides, then for
+                /// each copy feeds the card, encodes the tracks and prints (or only ejects a card
+                /// that has no image). The job's entry ends readable: jobComplete, or errorCode
+                /// with status done_error, or cancelled; cancelEvent is set either way.
+                /// </summary>
+                public void SendJob(object state)
+                {
+                    JobStatus js = jobStatusStack[actionID];
+                    bool hasMutex = false;
+                    int timeWaited = 0;
+
+                    try
+                    {
+                        js.status = "in_progress";
+                        if (!openMutex(printerMutexName(ipAddr), printerWaitTime, ref timeWaited) ||
+                            !(hasMutex = _mutex.WaitOne(printerWaitTime - timeWaited)))
+                        {
+                            js.errorCode = transferFailed;
+                            throw new Exception("Printer not available");
+                        }
+
+                        sock = js.jobCancelled ? null : openSocket(ipAddr, 15.0f);
+                        if (sock == null)
+                        {
+                            js.errorCode = js.jobCancelled ? 0 : transferFailed;
+                            throw new Exception("Connect failed");
+                        }
+
+                        bool hasImage = jobData.Any(jd => !jd.magOnly);
+                        if (hasImage && !loadRasterLuts())
+                        {
+                            js.errorCode = UInt16.MaxValue;
+                            throw new Exception("Raster LUTs not loaded");
+                        }
+
+                        checkStatus(out js.errorCode);
+
+                        string ribbonType = string.Empty;
+                        bool dualSided = false, multiFlip = false;
+                        ImageData imgFront = new ImageData(), imgBack = new ImageData();
+                        if (js.errorCode == 0 && hasImage)
+                        {
+                            getRibbonType(out ribbonType);
+                            dualSided = isJobDualSided();
+
+                            // -1 is a side without image data, which prints nothing.
+                            int err = js.errorCode == 0 ? rasterizeImage((int)eSIDE.FRONT, ribbonType, out imgFront) : 0;
+                            if (err <= 0 && dualSided && js.errorCode == 0)
+                            {
+                                err = rasterizeImage((int)eSIDE.BACK, ribbonType, out imgBack);
+                            }
+                            if (err > 0)
+                            {
+                                js.errorCode = err;
+                            }
+                            multiFlip = dualSided && isMultiFlipRequired(ribbonType, imgFront, imgBack);
+                        }
+                        if (js.errorCode != 0)
+                        {
+                            throw new Exception("Job setup failed");
+                        }
+
+                        bool frontData = imgFront.yData != null || imgFront.kData != null || imgFront.oData != null;
+                        js.jobStarted = true;
+                        for (int copy = 0; copy < Math.Max(copies, 1) && !js.jobCancelled; copy++)
+                        {
+                            // A new card: the previous one's ejecting status no longer holds.
+                            js.status = "in_progress";
+                            sendJobInitCommands(frontData, dualSided, multiFlip, out js.errorCode);
+                            if (js.errorCode == 0)
+                            {
+                                encodeMag(out js.errorCode);
+                            }
+                            if (js.errorCode != 0)
+                            {
+                                throw new Exception("Card setup failed");
+                            }
+
+                            if (hasImage)
+                            {
+                                printCard(ribbonType, dualSided, multiFlip, imgFront, imgBack);
+                            }
+                            else
+                            {
+                                ejectCard();
+                            }
+                        }
+
+                        js.jobComplete = !js.jobCancelled && js.errorCode == 0;
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.WriteToLog(string.Format("Z3SDK:SendZXP3PrintJob:SendJob - actionID:{0}, ipAddress:{1}, Error:{2}", actionID, ipAddr, ex.ToString()), Logger.LogLevel.Error);
+                        if (!js.jobCancelled)
+                        {
+                            if (js.errorCode == 0)
+                            {
+                                js.errorCode = UInt16.MaxValue;
+                            }
+                            js.status = "done_error";
+                        }
+                    }
+                    finally
+                    {
+                        if (sock != null)
+                        {
+                            sock.Close();
+                            sock = null;
+                        }
+                        if (hasMutex)
+                        {
+                            _mutex.ReleaseMutex();
+                        }
+                        if (_mutex != null)
+                        {
+                            _mutex.Close();
+                            _mutex = null;
+                        }
+                        js.readStatus = true;
+                        js.cancelEvent.Set();
+                    }
+                }
+
+                /// <summary>
+                /// Swaps the red and blue bytes of every pixel, so the BMP written from bmp holds
+                /// its pixels in R, G, B order, the order the rasterizer reads.
+                /// </summary>
+                private void convertToRGB(System.Drawing.Bitmap bmp)
+                {
+                    var rect = new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height);
+                    BitmapData bd = bmp.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                    try
+                    {
+                        byte[] px = new byte[bd.Stride * bd.Height];
+                        Marshal.Copy(bd.Scan0, px, 0, px.Length);
+                        for (int row = 0; row < bd.Height; row++)
+                        {
+                            for (int i = row * bd.Stride, end = i + bd.Width * 3; i < end; i += 3)
+                            {
+                                byte b = px[i];
+                                px[i] = px[i + 2];
+                                px[i + 2] = b;
+                            }
+                        }
+                        Marshal.Copy(px, 0, bd.Scan0, px.Length);
+                    }
+                    finally
+                    {
+                        bmp.UnlockBits(bd);
+                    }
+                }
+                #endregion
+
                 #region private functions
                 /// <summary>
                 /// Builds the printer panel data for one card side into imgData. Returns 0 on

@@ -309,7 +309,7 @@ namespace EVVIFEN
                         _jobData[iIndex].kIntensity = _imgParams.kIntensity;
                     }
                     // if kPanel mode not assigned default it to mixed
-                    if (kPanelMode == KMODE.Off)
+                    if (kPanelMode == KMODE.None)
                     {
                         // Changing kPanelMode here also changes the field, so later layers see
                         // Mixed too.

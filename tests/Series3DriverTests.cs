@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GallaVo;
+using GallaVo.ObroRio;
+using Xunit;
+
+/// <summary>
+/// Two printer stand-ins (a Series 3 and a Series 8 address), the rasterizer's LUT files in the
+/// folder the driver reads them from, and a configuration when the machine has none.
+/// </summary>
+public sealed class PrinterDeviceFixture : IDisposable
+{
+    public const string Series3 = "127.0.0.33", Series8 = "127.0.0.38";
+    public readonly ConcurrentQueue<string> Output = new ConcurrentQueue<string>();
+    private readonly Process[] devices;
+
+    public PrinterDeviceFixture()
+    {
+        string dir = AppDomain.CurrentDomain.BaseDirectory;
+        string common = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Fabrikam Labs", "Enterprise", "ZXP", "Common");
+        Directory.CreateDirectory(common);
+        foreach (string f in new[] { "LUTS.txt", "LUTSKD.txt", "ProcessParams.txt" })
+            File.Copy(Path.Combine(dir, f), Path.Combine(common, f), true);
+        if (!File.Exists(Path.Combine(common, "configuration.xml")) && !File.Exists(Path.Combine(common, "configuration.bin")))
+            File.WriteAllText(Path.Combine(common, "configuration.xml"), "<zxp_config>\n<database_type>sqlite3</database_type>\n</zxp_config>\n");
+
+        devices = new[] { Series3, Series8 }.Select(address =>
+        {
+            var p = new Process { StartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "PrinterDevice.exe") + "\" " + address) { UseShellExecute = false, RedirectStandardOutput = true } };
+            var ready = new ManualResetEventSlim();
+            p.OutputDataReceived += (s, e) => { if (e.Data != null) { Output.Enqueue(e.Data); if (e.Data.Contains("ready")) ready.Set(); } };
+            p.Start();
+            p.BeginOutputReadLine();
+            Assert.True(ready.Wait(20000), "printer stand-in did not start on " + address);
+            return p;
+        }).ToArray();
+    }
+
+    /// <summary>The last card the printer at address ejected, as it logged it.</summary>
+    public string LastCard(string address)
+    {
+        return Output.LastOrDefault(l => l.Contains(address + " ejected card")) ?? string.Empty;
+    }
+
+    public void Dispose()
+    {
+        foreach (Process p in devices)
+        {
+            p.Kill();
+            p.Dispose();
+        }
+    }
+}
+
+public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
+{
+    public static readonly object[][] Printers =
+    {
+        new object[] { "zxp_series_3", PrinterDeviceFixture.Series3 },
+        new object[] { "zxp_series_8", PrinterDeviceFixture.Series8 },
+    };
+
+    private readonly PrinterDeviceFixture device;
+
+    public Series3DriverTests(PrinterDeviceFixture device)
+    {
+        this.device = device;
+    }
+
+    private static byte[] card(Color fill)
+    {
+        using (var bmp = new Bitmap(1024, 640, PixelFormat.Format24bppRgb))
+        using (var ms = new MemoryStream())
+        {
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.White);
+                g.FillRectangle(new SolidBrush(fill), 100, 100, 400, 200);
+            }
+            bmp.Save(ms, ImageFormat.Bmp);
+            return ms.ToArray();
+        }
+    }
+
+    /// <summary>
+    /// Polls the job as the program does until it leaves in_progress. A Series 3 job takes the
+    /// printer only once the connection that sent it is closed.
+    /// </summary>
+    private static string waitForJob(ZBRFW.BLLPrinterOps ops, int actionID)
+    {
+        ops.Disconnect();
+        JOB_STATUS status = new JOB_STATUS();
+        for (int i = 0; i < 240 && (i == 0 || status.printingStatus == "in_progress"); i++)
+        {
+            Thread.Sleep(250);
+            ops.GetJobStatus(actionID, out status);
+        }
+        Assert.Equal(0, status.errorCode);
+        return status.printingStatus;
+    }
+
+    [Theory, MemberData(nameof(Printers))]
+    public void Connect_ReadsReadyStatus(string model, string address)
+    {
+        using (var ops = new ZBRFW.BLLPrinterOps(address, model, 5f))
+        {
+            PRINTER_STATUS status;
+            ops.GetPrinterStatus(out status);
+
+            Assert.True(ops.IsConnected);
+            Assert.Equal(0, status.error);
+            Assert.Equal("Ready", status.status);
+        }
+    }
+
+    [Theory, MemberData(nameof(Printers))]
+    public void GetDeviceInfo_ReadsThePrinter(string model, string address)
+    {
+        using (var ops = new ZBRFW.BLLPrinterOps(address, model, 5f))
+        {
+            DEVICE_INFO info;
+            ops.GetDeviceInfo(out info);
+
+            Assert.Equal("CARD3A", info.model);
+            Assert.Equal("01.00.05", info.fwVersion);
+            Assert.Equal("C" + string.Concat(address.Split('.').Select(n => n.PadLeft(3, '0'))), info.serialNumber);
+            Assert.Equal("1.2.0", info.mediaVersion);
+        }
+    }
+
+    [Theory, MemberData(nameof(Printers))]
+    public void Print_TwoSidedColourCard_IsDone(string model, string address)
+    {
+        using (var ops = new ZBRFW.BLLPrinterOps(address, model, 5f))
+        {
+            int actionID;
+            ops.Print(1, "PVC", PRINT_TYPE.Color, card(Color.FromArgb(40, 90, 160)), PRINT_TYPE.MonoK, card(Color.Black), out actionID);
+
+            Assert.Equal("done_ok", waitForJob(ops, actionID));
+        }
+
+        Assert.Matches(@"front \[Y\[655360 bytes, [1-9]\d* inked\], M\[655360 bytes, [1-9]\d* inked\], C\[655360 bytes, [1-9]\d* inked\]\] back \[K\[655360 bytes, [1-9]\d* inked\]\]", device.LastCard(address));
+    }
+
+    [Theory, MemberData(nameof(Printers))]
+    public void MagDataOnly_IsDone(string model, string address)
+    {
+        using (var ops = new ZBRFW.BLLPrinterOps(address, model, 5f))
+        {
+            int actionID;
+            ops.MagDataOnly("MAGONLY" + model.Last(), "12345", "678", out actionID);
+
+            Assert.Equal("done_ok", waitForJob(ops, actionID));
+        }
+
+        Assert.EndsWith("front [] back [] tracks [1=MAGONLY" + model.Last() + ", 2=12345, 3=678]", device.LastCard(address));
+    }
+}
