@@ -130,7 +130,10 @@ namespace EVVIFEN
 
             #region Card Jet Functions
 
-            public short MagDataOnly(int copies, string track1, string track2, string track3, out int actionID) { actionID = 0;  return (short)ERROR.SUCCESS; }
+            public short MagDataOnly(int copies, string track1, string track2, string track3, out int actionID)
+            {
+                return print(copies, null, new string[] { track1, track2, track3 }, out actionID);
+            }
             public void ReadMagData(ref int actionID, ref string track1, ref string track2, ref string track3) { }
 
             #endregion
@@ -138,6 +141,14 @@ namespace EVVIFEN
             #region Print Functions
 
             public short Print(int copies, out int actionID)
+            {
+                return print(copies, _jobData, null, out actionID);
+            }
+
+            /// <summary>
+            /// Sends one card job built from the given layers and magnetic tracks (buildJob).
+            /// </summary>
+            private short print(int copies, JOBDATA[] layers, string[] tracks, out int actionID)
             {
                 int err = 0;
                 actionID = 0;
@@ -154,9 +165,7 @@ namespace EVVIFEN
                         // wraps. Once it wraps, the job data is not sent.
                         if (actionID > 0)
                         {
-                            // Only the first entry of _jobData is sent, and it must already be
-                            // filled before Print is called.
-                            sendData(_jobData[0].jobData, out err);
+                            sendData(buildJob(copies, layers, tracks), out err);
                             if (err != 0)
                             {
                                 // Send failures are turned into an exception, so SUCCESS is
@@ -232,7 +241,15 @@ namespace EVVIFEN
 
             #region Device Info Functions
 
-            public void GetDeviceInfo(ref DeviceInfoStruct di) { }
+            public void GetDeviceInfo(ref DeviceInfoStruct di)
+            {
+                di.fwVersion = di.headSerialNumber = di.heaterVersion = di.mac = di.mediaVersion =
+                    di.model = di.oemCode = di.serialNumber = di.vendor = di.zmotifVersion = string.Empty;
+                di.model = getVar("device.product_name");
+                di.fwVersion = getVar("appl.name");
+                di.serialNumber = getVar("device.unique_id");
+                di.mac = getVar("internal_wired.mac_addr");
+            }
 
             public void GetEthernetFirmware(out string fwVer)
             {
@@ -621,6 +638,8 @@ namespace EVVIFEN
             private class JOBDATA
             {
                 public Byte[] jobData;
+                public short side;
+                public int x, y;
             }
         }
 

@@ -78,8 +78,8 @@ namespace EVVIFEN
       }
 
       /// <summary>
-      /// Only the image bytes are stored, copied so the caller may reuse its array. Side, position
-      /// and the other parameters are ignored.
+      /// The image bytes are stored, copied so the caller may reuse its array, with the side and
+      /// position; the other parameters are ignored.
       /// </summary>
       public void BuildGraphicLayer(Int16 side, Int16 printType, Int32 x, Int32 y, 
                                     Int32 opacity, Int32 fillColor, Int16 graphicType,
@@ -94,6 +94,9 @@ namespace EVVIFEN
 
           int index = _jobData.GetUpperBound(0);
           _jobData[index] = new JOBDATA();
+          _jobData[index].side = side;
+          _jobData[index].x = x;
+          _jobData[index].y = y;
 
           if (jobData != null)
           {
