@@ -9,7 +9,7 @@ using System.Drawing;
 using System.Reflection;
 
 using GallaVo.ObroRio;
-using GallaVo.ZBRFW;
+using static GallaVo.ZBRFW;
 
 namespace PMInterface
 {

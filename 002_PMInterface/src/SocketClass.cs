@@ -146,7 +146,7 @@ namespace PMInterface
                         offset += nBytes;
                         size2 -= nBytes;
                     }
-                } while (size2 > 0);
+                } while (size2 > 0 && nBytes > 0);
 
                 // A zero return means the peer closed the connection before the prefix was
                 // complete.
@@ -188,12 +188,16 @@ namespace PMInterface
                                              receiveBuf.Length - offset, 
                                              SocketFlags.None);
 
-                    // A zero return is not treated as an error here, so a connection closed
-                    // mid-payload keeps the loop spinning.
+                    // A zero return means the peer closed the connection before the payload
+                    // was complete.
                     if (nBytes > 0)
                     {
                         offset += nBytes;
                         size2 -= nBytes;
+                    }
+                    else
+                    {
+                        throw (new ArgumentException("No response data"));
                     }
                 } while (size2 > 0);
             }
