@@ -449,7 +449,7 @@ namespace DRAVIREX
 		/// Get the alert contact ID
 		/// </summary>
 		/// <param name="contact">Contact</param>
-		public int GetAlertContactID(string contact, bool useDeleteDate)
+		public int GetAlertContactID(string contact, bool useDeleteDate = true)
 		{
 			int alertContactID = 0;
 

@@ -2705,7 +2705,7 @@ namespace DRAVIREX
 		{
 			// Appended to every backup connection string and to this database's own string before
 			// use. Each caller adds it exactly once.
-			return ";Password=YOUR_DB_PASSWORD";
+			return ";Password=" + SQLite3.dbPassword();
 		}
 
 		#endregion

@@ -1147,7 +1147,7 @@ namespace DRAVIREX
 			;
 			DoCmd(strCommand);
 			
-			strCommand = "Delete tblPrintJob " +
+			strCommand = "Delete From tblPrintJob " +
 				"Where ZPSActionID > 0"
 			;
 			DoCmd(strCommand);

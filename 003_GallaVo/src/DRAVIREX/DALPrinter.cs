@@ -620,7 +620,7 @@ namespace DRAVIREX
             rec.updtDate = Globals.ConvertDataType<Nullable<DateTime>>(ds.Tables[0].Rows[0]["UpdtDate"]).ToString();
         } // fillPrinterNetworkRec
 
-        public int GetPrinterID(string arg, bool useDeleteDate)
+        public int GetPrinterID(string arg, bool useDeleteDate = true)
         {
 
             int printerID = 0;
@@ -897,7 +897,7 @@ namespace DRAVIREX
         /// True if any row has the given name or the given alias. With useDeleteDate set, only live
         /// rows count, so names of deleted printers can be reused.
         /// </summary>
-        public bool IsPrinterInUse(string printerName, string printerAlias, bool useDeleteDate)
+        public bool IsPrinterInUse(string printerName, string printerAlias, bool useDeleteDate = true)
         {
 
             bool retVal = false;

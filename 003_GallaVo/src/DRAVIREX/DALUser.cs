@@ -57,7 +57,7 @@ namespace DRAVIREX
             {
                 using (DALID dALID = new DALID())
                 {
-                    dALID.UpdateLogUserID(userID);
+                    dALID.UpdateUserID(userID);
                 }
             }
             catch (Exception ex)

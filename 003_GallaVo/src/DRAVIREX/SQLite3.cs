@@ -430,6 +430,15 @@ namespace DRAVIREX
         /// </summary>
         internal string getPassword()
         {
+            return dbPassword();
+        }
+
+        /// <summary>
+        /// Static form of getPassword for the create, backup and clean paths, which have no open
+        /// SQLite3 instance.
+        /// </summary>
+        internal static string dbPassword()
+        {
             StringBuilder s = new StringBuilder();
             byte[] @sbyte = new byte[20];
             Array.Copy(Globals.S1(), 2, @sbyte, 0, 20);

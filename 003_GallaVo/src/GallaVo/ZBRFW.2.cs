@@ -131,7 +131,7 @@ namespace GallaVo
                     Thread.Sleep(100);
 
                     // Return any PENDING jobs
-                    int pendingListTimeOut = _DAL.GetDeletePending(queueID);
+                    bool pendingListTimeOut = _DAL.GetDeletePending(queueID);
 
 
                     // Set PEDNING jobs to Error

@@ -187,7 +187,7 @@ namespace GallaVo
 			{
                 try                
 				{
-					string cfgFile = string.Format("{0}\\Example Vendor\\Enterprise\\ZXP\\Common\\configuration.xml",
+					string cfgFile = string.Format("{0}\\Fabrikam Labs\\Enterprise\\ZXP\\Common\\configuration.xml",
 						Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString());
 					XmlWriterSettings settings = new XmlWriterSettings();
 					settings.Indent = true;
@@ -238,7 +238,7 @@ namespace GallaVo
 			{
 				try
 				{
-					string cfgFile = string.Format("{0}\\Example Vendor\\Enterprise\\ZXP\\Common\\configuration.xml",
+					string cfgFile = string.Format("{0}\\Fabrikam Labs\\Enterprise\\ZXP\\Common\\configuration.xml",
 						Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString());
 					XmlWriterSettings settings = new XmlWriterSettings();
 					settings.Indent = true;

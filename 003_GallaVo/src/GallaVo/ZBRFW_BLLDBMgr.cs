@@ -54,7 +54,7 @@ namespace GallaVo
                 // ... in other words: Password ...
                 //     <value>DataSource=C:\Customer\Source (SQLite)\SData.db;Password=<DB_PASSWORD></value>
                 //--------------------------------------------------
-                cnDest += ";Password=<DB_PASSWORD>";
+                cnDest += ";Password=" + SQLite3.dbPassword();
 
                 // Note that the text ";Password=..." has already been appended to cnDest at this
                 // point, so every connection below, and every DoCmd call, uses the extended
@@ -64,7 +64,7 @@ namespace GallaVo
                     //-----------------------------------------------
                     // Load the schema definition Xml file
                     //-----------------------------------------------
-                    string dataDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Contoso Devices\Enterprise\ZXP\Database\Schema.xml";
+                    string dataDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Fabrikam Labs\Enterprise\ZXP\Database\Schema.xml";
                     // The schema file is always read from a fixed path under
                     // CommonApplicationData. If the file is missing, File.ReadAllText throws, and
                     // the exception is logged and rethrown.

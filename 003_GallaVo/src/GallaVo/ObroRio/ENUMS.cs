@@ -132,7 +132,8 @@ namespace GallaVo.ObroRio
         NextJob = 8,
         Pending = 16,
         Active = 32,
-        Held = 64
+        Held = 64,
+        Completed_Not_Deleted = 128
     };
     public enum JOB_SOURCE { ATM = 0, Magazine = 1, PresentLocation = 2 };
     #endregion

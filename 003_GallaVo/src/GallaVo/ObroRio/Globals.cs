@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 
 namespace GallaVo.ObroRio
 {
-    internal class Globals
+    internal static class Globals
     {
         /// <summary>
         /// String to indentify if the printer is Series 3
@@ -80,7 +80,7 @@ namespace GallaVo.ObroRio
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static bool IsInteger(object value)
+        public static bool IsInteger(this object value)
         {
             bool result;
 
@@ -122,7 +122,7 @@ namespace GallaVo.ObroRio
         /// <typeparam name="T"></typeparam>
         /// <param name="v"></param>
         /// <returns></returns>
-        public static T ConvertDataType<T>(object v)
+        public static T ConvertDataType<T>(this object v)
         {
             object r;
             T result;
@@ -237,6 +237,16 @@ namespace GallaVo.ObroRio
         private static readonly string _ef = string.Format(@"{0}.bin", _fname);
 
         static readonly object _locker = new object();
+
+        /// <summary>
+        /// The kinds of value ConvertDataType handles, one per type in _dataTypeDict.
+        /// </summary>
+        private enum DataType
+        {
+            INT16, INT32, INT64, DOUBLE, BOOL, STRING, DATETIME, JOB_DESTINATION, JOB_PROCESS_STATE, JOB_SOURCE,
+            KMODE, EVENT_ACTION_TYPE, EVENT_CATEGORY, MAG_COERCIVITY, MAG_DATA_FORMAT, MAG_ENCODING_TYPE, MEDIA_TYPE,
+            OPACITY, ORIENTATION, PRINT_TYPE, ROTATION, SHARPNESS, SIDE, QUEUE_SEQUENCE, ROLE, UINT16
+        }
 
         private static readonly Dictionary<Type, int> _dataTypeDict = new Dictionary<Type, int>()
         {
