@@ -65,6 +65,10 @@ namespace GallaVo
                         _sdk = new EVVIFEN.MELVARIO.Z3SDK();
                         break;
 
+                    case "zpl":
+                        _sdk = new EVVIFEN.MELVARIO.ZPLSDK();
+                        break;
+
                     default:
                         throw new ArgumentException("Unknown model", "model");
                 }
