@@ -376,7 +376,7 @@ namespace InterfaceManager
                         if (responseMessages == string.Empty)
                         {
                             lblProgressSet("Successful Store: " + templateName, Color.Navy);
-                            lstPMTemplate.FocusedItem.Text = templateName;
+                            lstPMTemplateSelectThisItem(templateName);
                         }
                         else
                         {
@@ -888,7 +888,7 @@ namespace InterfaceManager
                         for (int i = 0; i < filenames.Length; i++)
                         {
                             filename = filenames[i];
-                            filename = filename.Replace(defaultDirectory, "");
+                            filename = Path.GetFileName(filename);
                             lstHostTemplate.Items.Add(filename);
                         }
                     }
