@@ -87,7 +87,7 @@ namespace DRAVIREX
         {
             try
             {
-                int num = base.DoCmd("Delete From tblQueueCard Where CardID = " + cardID.ToString());
+                int num = base.DoCmd("Delete tblQueueCard Where CardID = " + cardID.ToString());
 
                 num += base.DoCmd("Update tblCard Set DeleteDate = " + base.GetDateTime() + " Where CardID = " + cardID.ToString());
                 if (num == 0)

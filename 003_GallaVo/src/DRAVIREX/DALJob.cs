@@ -1147,7 +1147,7 @@ namespace DRAVIREX
 			;
 			DoCmd(strCommand);
 			
-			strCommand = "Delete From tblPrintJob " +
+			strCommand = "Delete tblPrintJob " +
 				"Where ZPSActionID > 0"
 			;
 			DoCmd(strCommand);

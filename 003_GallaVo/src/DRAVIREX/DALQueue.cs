@@ -1710,7 +1710,7 @@ namespace DRAVIREX
 			{
 				// The OR join yields one row for each media record referenced by any of the four
 				// slots. A media ID used in two slots appears once.
-				string sql = "Select tblMedia.* " +
+				string sql = "Select tblMedia.MediaID, tblMedia.Descr, tblMedia.OEM, tblMedia.InitialSize " +
 								"From tblQueue Inner Join tblMedia " +
 								"On tblQueue.RibbonTypeID = tblMedia.MediaID Or " +
 								"tblQueue.FilmTypeID = tblMedia.MediaID Or " +
