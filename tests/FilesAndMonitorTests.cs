@@ -8,6 +8,7 @@ using Xunit;
 
 // Template, image and job-data files go under the working path of the installed configuration
 // (see README); the status monitor test starts the pipe stand-in itself.
+[Collection("Database")]
 public class FilesAndMonitorTests
 {
     private static ZBRFW.ZBRFile newFile()

@@ -12,47 +12,6 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>A stand-in program (stubs/) started on a loopback address for a test class.</summary>
-    public sealed class StandInProcess : IDisposable
-    {
-        readonly Process _process;
-
-        public StandInProcess(string exe, params string[] args)
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            string path = Path.Combine(dir, exe);
-            // A stand-in that the tests do not reference is taken from its project's build output.
-            for (string d = dir; !File.Exists(path) && d != null; d = Path.GetDirectoryName(d))
-            {
-                string stub = Path.Combine(d, "stubs", Path.GetFileNameWithoutExtension(exe), "bin");
-                path = Directory.Exists(stub) ? Directory.GetFiles(stub, exe, SearchOption.AllDirectories).FirstOrDefault() ?? path : path;
-            }
-            if (!File.Exists(path))
-            {
-                throw new FileNotFoundException(exe + " is not built", path);
-            }
-            _process = Process.Start(new ProcessStartInfo("mono", "\"" + path + "\" " + string.Join(" ", args)) { UseShellExecute = false, RedirectStandardOutput = true });
-            _process.BeginOutputReadLine();
-        }
-
-        public static void WaitForPort(string addr, int port)
-        {
-            for (int i = 0; i < 100 && !new PrintMgr.Interface(addr, port).VerifyConnection(); i++)
-            {
-                Thread.Sleep(100);
-            }
-        }
-
-        public void Dispose()
-        {
-            if (!_process.HasExited)
-            {
-                _process.Kill();
-            }
-            _process.WaitForExit();
-        }
-    }
-
     public sealed class PrintManagerFixture : IDisposable
     {
         public const string Addr = "127.0.0.77";
@@ -232,6 +191,7 @@ namespace Tests
     }
 
     /// <summary>PrintMgr.Job through GallaVo (BLLPrinterOps, model zxp_series_8) against the printer stand-in.</summary>
+    [Collection("Database")]
     public class PrintMgrJobTests : IDisposable
     {
         const string Addr = "127.0.0.79";

@@ -12,13 +12,12 @@ using Xunit;
 
 /// <summary>
 /// Two printer stand-ins (a Series 3 and a Series 8 address), the rasterizer's LUT files in the
-/// folder the driver reads them from, and a configuration when the machine has none.
+/// folder the driver reads them from.
 /// </summary>
 public sealed class PrinterDeviceFixture : IDisposable
 {
     public const string Series3 = "127.0.0.33", Series8 = "127.0.0.38";
-    public readonly ConcurrentQueue<string> Output = new ConcurrentQueue<string>();
-    private readonly Process[] devices;
+    private readonly Tests.StandInProcess[] devices;
 
     public PrinterDeviceFixture()
     {
@@ -27,37 +26,26 @@ public sealed class PrinterDeviceFixture : IDisposable
         Directory.CreateDirectory(common);
         foreach (string f in new[] { "LUTS.txt", "LUTSKD.txt", "ProcessParams.txt" })
             File.Copy(Path.Combine(dir, f), Path.Combine(common, f), true);
-        if (!File.Exists(Path.Combine(common, "configuration.xml")) && !File.Exists(Path.Combine(common, "configuration.bin")))
-            File.WriteAllText(Path.Combine(common, "configuration.xml"), "<zxp_config>\n<database_type>sqlite3</database_type>\n</zxp_config>\n");
 
-        devices = new[] { Series3, Series8 }.Select(address =>
-        {
-            var p = new Process { StartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "PrinterDevice.exe") + "\" " + address) { UseShellExecute = false, RedirectStandardOutput = true } };
-            var ready = new ManualResetEventSlim();
-            p.OutputDataReceived += (s, e) => { if (e.Data != null) { Output.Enqueue(e.Data); if (e.Data.Contains("ready")) ready.Set(); } };
-            p.Start();
-            p.BeginOutputReadLine();
-            Assert.True(ready.Wait(20000), "printer stand-in did not start on " + address);
-            return p;
-        }).ToArray();
+        devices = new[] { Series3, Series8 }.Select(address => new Tests.StandInProcess("PrinterDevice.exe", address)).ToArray();
+        foreach (string address in new[] { Series3, Series8 })
+            Tests.StandInProcess.WaitForPort(address, 9100);
     }
 
     /// <summary>The last card the printer at address ejected, as it logged it.</summary>
     public string LastCard(string address)
     {
-        return Output.LastOrDefault(l => l.Contains(address + " ejected card")) ?? string.Empty;
+        return devices[address == Series3 ? 0 : 1].WaitFor(l => l.Contains(address + " ejected card"));
     }
 
     public void Dispose()
     {
-        foreach (Process p in devices)
-        {
-            p.Kill();
+        foreach (var p in devices)
             p.Dispose();
-        }
     }
 }
 
+[Collection("Database")]
 public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
 {
     public static readonly object[][] Printers =

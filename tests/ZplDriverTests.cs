@@ -12,48 +12,20 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// The printer device stand-in, started on its own loopback address for the ZPL driver tests.
-    /// </summary>
+    /// <summary>The printer device stand-in, started on its own loopback address for the ZPL driver tests.</summary>
     public sealed class ZplDevice : IDisposable
     {
         public const string Address = "127.0.0.9";
-        readonly Process _process;
-        readonly List<string> _output = new List<string>();
+        readonly StandInProcess _process = new StandInProcess("PrinterDevice.exe", Address);
 
-        public ZplDevice()
-        {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PrinterDevice.exe");
-            _process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Address)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_output) _output.Add(e.Data); };
-            _process.BeginOutputReadLine();
-            for (int i = 0; ; i++)
-            {
-                try { using (new TcpClient(Address, 9100)) return; }
-                catch (SocketException) when (i < 100) { Thread.Sleep(100); }
-            }
-        }
+        public ZplDevice() { StandInProcess.WaitForPort(Address, 9100); }
 
-        public void WaitFor(string text)
-        {
-            for (int i = 0; i < 50 && !Output.Contains(text); i++)
-                Thread.Sleep(100);
-            Assert.Contains(text, Output);
-        }
+        public void WaitFor(string text) { _process.WaitFor(text); }
 
-        string Output { get { lock (_output) return string.Join("\n", _output); } }
-
-        public void Dispose()
-        {
-            _process.Kill();
-            _process.Dispose();
-        }
+        public void Dispose() { _process.Dispose(); }
     }
 
+    [Collection("Database")]
     public class ZplDriverTests : IClassFixture<ZplDevice>
     {
         readonly ZplDevice _device;
