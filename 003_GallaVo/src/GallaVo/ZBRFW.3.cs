@@ -213,7 +213,7 @@ namespace GallaVo
                     {
                         // The pattern has no anchors, so any model string containing ZXP_SERIES_3
                         // passes.
-                        if (Regex.IsMatch(bllPrinter.GetModel(printerID.ToString()), @"ZXP_SERIES_3") == false)
+                        if (Regex.IsMatch(bllPrinter.GetModel(bllPrinter.GetPrinterAlias(printerID)), @"ZXP_SERIES_3") == false)
                         {
                             throw new ArgumentException("arg", string.Format("Printer model not supported"));
                         }
