@@ -189,7 +189,7 @@ namespace DRAVIREX
                 using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(new SQLiteCommand(sqlCommand)))
                 {
                     adapter.SelectCommand.Connection = sql;
-                    adapter.SelectCommand.Transaction = transaction;
+                    adapter.SelectCommand.Transaction = IsTransactionValid() ? transaction : null;
 
                     adapter.Fill(ds, dataMember);
                 }
@@ -220,7 +220,7 @@ namespace DRAVIREX
                 using (SQLiteCommand command = sql.CreateCommand())
                 {
                     command.Connection = sql;
-                    command.Transaction = transaction;
+                    command.Transaction = IsTransactionValid() ? transaction : null;
                     command.CommandText = sqlCommand;
                     records = command.ExecuteNonQuery();
                 }
