@@ -34,7 +34,7 @@ namespace GallaVoExample
                     p.Add(printer, name, "ZXP Series 8");
                 p.GetRec(printer, ref prn);
             }
-            Console.WriteLine("Printer {0}: {1}, model {2}, {3} cards printed", printer, prn.printerName, prn.model, prn.cardsPrinted);
+            Console.WriteLine("Printer {0}: {1}, model {2}, {3} cards printed when added", printer, prn.printerName, prn.model, prn.cardsPrinted);
             using (var q = new ZBRFW.BLLQueue())
             {
                 if (!q.Exists(queue))
