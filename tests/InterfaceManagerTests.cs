@@ -82,7 +82,8 @@ namespace Tests
             return (T)(type ?? o.GetType()).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         }
 
-        static void Click(Form f, string button) { Get<Button>(f, button).PerformClick(); }
+        /// <summary>Moves the focus to the button, as a mouse click does, then clicks it.</summary>
+        static void Click(Form f, string button) { Button b = Get<Button>(f, button); b.Select(); b.PerformClick(); }
 
         static string[] Items(ListView list) { return list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); }
 
@@ -147,14 +148,15 @@ namespace Tests
                 Select(pm, "Back");
                 When(f => f is frmTemplatePreview, f => { previews.Add(Get<TextBox>(f, "tbTemplate").Text); f.Close(); });
                 Click(form, "btnPreviewPM");
-                // Delete one; then an empty queue choice gets the code's own message.
+                // Delete one; then Delete with no template chosen gets the code's own message.
                 Answer("Yes", said);
                 Click(form, "btnDelete");
                 Assert.Equal(new[] { "Front" }, Items(pm));
+                pm.Select();
                 Answer("OK", said);
-                Get<ComboBox>(form, "cboQueue").SelectedIndex = -1;
+                Click(form, "btnDelete");
             });
-            Assert.Equal(new[] { "Do you want to overwrite Front", "Are you sure you want to delete [Back]?", "Queue Selection Error: No Queue selected" }, said);
+            Assert.Equal(new[] { "Do you want to overwrite Front", "Are you sure you want to delete [Back]?", "Template not selected" }, said);
             Assert.Contains("name='Front'", previews[0]);
             Assert.Contains("name='Back'", previews[1]);
         }
@@ -167,6 +169,7 @@ namespace Tests
             {
                 ComboBox cbo = Get<ComboBox>(queues, "cboQueues");
                 Assert.Equal(new object[] { "Badges", "Visitors" }, cbo.Items.Cast<object>());
+                Assert.Equal("Model: zxp_series_8", Get<Label>(queues, "lblModel").Text);
                 cbo.SelectedIndex = 1;
                 Assert.Equal("Model: zxp_series_3", Get<Label>(queues, "lblModel").Text);
                 Assert.Equal("Port: 9202", Get<Label>(queues, "lblPort").Text);

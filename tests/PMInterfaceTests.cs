@@ -190,19 +190,15 @@ namespace Tests
         }
     }
 
-    /// <summary>PrintMgr.Job through GallaVo (BLLPrinterOps, model zxp_series_8) against the printer stand-in.</summary>
+    /// <summary>PrintMgr.Job through GallaVo (BLLPrinterOps, model zxp_series_8) against the printer stand-in
+    /// (the device fixture also installs the rasterizer's LUT files that a Series 7/8 print reads).</summary>
     [Collection("Database")]
-    public class PrintMgrJobTests : IDisposable
+    public class PrintMgrJobTests : IClassFixture<PrinterDeviceFixture>
     {
-        const string Addr = "127.0.0.79";
-        readonly StandInProcess _device = new StandInProcess("PrinterDevice.exe", Addr);
+        const string Addr = PrinterDeviceFixture.Series8;
+        readonly PrinterDeviceFixture _device;
 
-        public PrintMgrJobTests()
-        {
-            StandInProcess.WaitForPort(Addr, 9100);
-        }
-
-        public void Dispose() { _device.Dispose(); }
+        public PrintMgrJobTests(PrinterDeviceFixture device) { _device = device; }
 
         [Fact]
         public void CardIsPrintedWithMagAndCompletes()
@@ -224,6 +220,7 @@ namespace Tests
                 Thread.Sleep(500);
             }
             Assert.True(done);
+            Assert.Contains("tracks [1=TRACK ONE, 2=1234]", _device.LastCard(Addr));
         }
 
         [Fact]

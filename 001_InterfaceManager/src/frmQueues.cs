@@ -56,6 +56,7 @@ namespace InterfaceManager
                 // connection.
                 cboQueues.SelectedIndex = 0;
                 LabelClear();
+                cboQueues_SelectedIndexChanged(this, new EventArgs());
             }
             catch (Exception ex)
             {

@@ -668,8 +668,9 @@ namespace InterfaceManager
         private void lstPMTemplate_Leave(object sender, EventArgs e)
         {
             // Delete stays enabled when focus moves onto the Delete button itself, so clicking it
-            // still works after the list loses focus.
-            if (!btnDelete.ContainsFocus)
+            // still works after the list loses focus (under Mono the button is already the
+            // active control but does not hold the focus yet when Leave is raised).
+            if (!btnDelete.ContainsFocus && ActiveControl != btnDelete)
             {
                 btnDelete.Enabled = false;
             }
