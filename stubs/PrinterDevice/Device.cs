@@ -1,3 +1,4 @@
+// Part of the printer device stand-in (stubs/PrinterDevice): the printer's state, counters and console log.
 using System;
 using System.IO;
 using System.Net;

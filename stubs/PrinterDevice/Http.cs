@@ -1,3 +1,4 @@
+// Part of the printer device stand-in (stubs/PrinterDevice): the Series 3 web pages served on HTTP port 80.
 using System.IO;
 using System.Net.Sockets;
 using System.Text;

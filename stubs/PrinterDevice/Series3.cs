@@ -1,3 +1,4 @@
+// Part of the printer device stand-in (stubs/PrinterDevice): the Series 3 command channel on TCP 9100.
 using System;
 using System.Collections.Generic;
 using System.IO;
