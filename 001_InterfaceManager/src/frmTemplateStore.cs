@@ -873,13 +873,13 @@ namespace InterfaceManager
                         lstHostTemplate.Items.Clear();
                         string filename;
                         string defaultDirectory = string.Empty;
-                        // The prefix is built with exactly one trailing backslash so it can be cut
+                        // The prefix is built with exactly one trailing separator so it can be cut
                         // from the full paths. For example, "C:\T" becomes "C:\T\", and
                         // "C:\T\Badge.xml" is listed as "Badge.xml".
                         string lastChar = tbTemplateDirectory.Text.Substring(tbTemplateDirectory.Text.Length - 1);
-                        if (lastChar != "\\")
+                        if (lastChar != Path.DirectorySeparatorChar.ToString())
                         {
-                            defaultDirectory = tbTemplateDirectory.Text + "\\";
+                            defaultDirectory = tbTemplateDirectory.Text + Path.DirectorySeparatorChar;
                         }
                         else
                         {
@@ -889,7 +889,7 @@ namespace InterfaceManager
                         for (int i = 0; i < filenames.Length; i++)
                         {
                             filename = filenames[i];
-                            filename = Path.GetFileName(filename);
+                            filename = filename.Replace(defaultDirectory, "");
                             lstHostTemplate.Items.Add(filename);
                         }
                     }
