@@ -20,7 +20,7 @@ namespace Tests
     {
         private const string Printer = PrinterDeviceFixture.Series8;
         private readonly PrinterDeviceFixture device;
-        private static readonly byte[] front = card();
+        private static readonly byte[] front = Cards.Card(Color.Red);
 
         public JobTests(PrinterDeviceFixture device)
         {
@@ -34,21 +34,6 @@ namespace Tests
             using (var q = new ZBRFW.BLLQueue())
                 if (q.List(QUEUE_ORDER_BY.QueueName, ORDER_TYPE.Ascending, ref queues) == 0)
                     addQueue("JT-9100", false);
-        }
-
-        private static byte[] card()
-        {
-            using (var bmp = new Bitmap(1024, 640, PixelFormat.Format24bppRgb))
-            using (var ms = new MemoryStream())
-            {
-                using (Graphics g = Graphics.FromImage(bmp))
-                {
-                    g.Clear(Color.White);
-                    g.FillRectangle(Brushes.Red, 100, 100, 400, 200);
-                }
-                bmp.Save(ms, ImageFormat.Bmp);
-                return ms.ToArray();
-            }
         }
 
         private static void addQueue(string name, bool withPrinter)

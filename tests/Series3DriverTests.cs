@@ -61,21 +61,6 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
         this.device = device;
     }
 
-    private static byte[] card(Color fill)
-    {
-        using (var bmp = new Bitmap(1024, 640, PixelFormat.Format24bppRgb))
-        using (var ms = new MemoryStream())
-        {
-            using (Graphics g = Graphics.FromImage(bmp))
-            {
-                g.Clear(Color.White);
-                g.FillRectangle(new SolidBrush(fill), 100, 100, 400, 200);
-            }
-            bmp.Save(ms, ImageFormat.Bmp);
-            return ms.ToArray();
-        }
-    }
-
     /// <summary>
     /// Polls the job as the program does until it leaves in_progress. A Series 3 job takes the
     /// printer only once the connection that sent it is closed.
@@ -128,7 +113,7 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
         using (var ops = new ZBRFW.BLLPrinterOps(address, model, 5f))
         {
             int actionID;
-            ops.Print(1, "PVC", PRINT_TYPE.Color, card(Color.FromArgb(40, 90, 160)), PRINT_TYPE.MonoK, card(Color.Black), out actionID);
+            ops.Print(1, "PVC", PRINT_TYPE.Color, Tests.Cards.Card(Color.FromArgb(40, 90, 160)), PRINT_TYPE.MonoK, Tests.Cards.Card(Color.Black), out actionID);
 
             Assert.Equal("done_ok", waitForJob(ops, actionID));
         }
