@@ -376,15 +376,16 @@ namespace PMInterface
                         throw new ArgumentException("Image Buffer is null");
                     }
 
-                    if (filename.Contains(".jpg"))
+                    string lowerName = filename.ToLowerInvariant();
+                    if (lowerName.Contains(".jpg") || lowerName.Contains(".jpeg"))
                     {
                         ImageType = IMAGE_TYPE.JPEG;
                     }
-                    else if (filename.Contains(".gif"))
+                    else if (lowerName.Contains(".gif"))
                     {
                         ImageType = IMAGE_TYPE.GIF;
                     }
-                    else if (filename.Contains(".png"))
+                    else if (lowerName.Contains(".png"))
                     {
                         ImageType = IMAGE_TYPE.PNG;
                     }
@@ -420,10 +421,9 @@ namespace PMInterface
                         throw new ArgumentException("Template has not been selected");
                     }
 
-                    // Header length is data.Length in UTF-16 characters, while Send writes UTF-8
-                    // bytes. Non-ASCII template text makes the two disagree. The trailing ";" is
-                    // not counted.
-                    int len = data.Length;
+                    // Header length is the UTF-8 byte count of data, matching the bytes Send
+                    // writes. The trailing ";" is not counted.
+                    int len = Encoding.UTF8.GetByteCount(data);
 
                     sb = new StringBuilder();
                     sb.Append("zxpf:store:template:");
@@ -1607,7 +1607,7 @@ namespace PMInterface
                     if (dataFormat == DATA_FORMAT.XML)
                     {
                         // The header declares utf-16, but Submit sends the text as UTF-8 bytes.
-                        // Field names and data go in unescaped.
+                        // Field names go in unescaped.
                         dataBuf = "<?xml version='1.0' encoding='utf-16'?>\r\n";
                         dataBuf += "<data template='" + templateName + "'";
                         if (hold)
@@ -1662,7 +1662,7 @@ namespace PMInterface
                         if (dataFormat == DATA_FORMAT.XML)
                         {
                             dataBuf += "<" + field + ">";
-                            dataBuf += data;
+                            dataBuf += System.Security.SecurityElement.Escape(data);
                             dataBuf += "</" + field + ">";
                             dataBuf += "\r\n";
                         }

@@ -150,23 +150,23 @@ namespace PrintManager
             Request req = new Request { F = Encoding.UTF8.GetString(buf, 0, head).Split(':').Skip(1).ToArray() };
             int len = int.Parse(req.F[fields - 3]);
             req.Data = buf.Skip(head + 1).ToArray();
-            if (req.F[1] == "image" || req.F[0] == "submit")
+            if (req.F[0] == "store" || req.F[0] == "submit")
             {
-                // Byte counts.
+                // Byte counts (a stored template is followed by ';').
                 if (req.Data.Length < len)
                 {
                     return null;
                 }
                 req.Data = req.Data.Take(len).ToArray();
-                if (req.F[0] == "submit")
+                if (req.F[1] != "image")
                 {
                     req.Text = Encoding.UTF8.GetString(req.Data);
                 }
                 return req;
             }
-            // Character counts (a stored template is followed by ';').
+            // Character counts.
             string payload = Encoding.UTF8.GetString(req.Data);
-            if (payload.Length < len + (req.F[0] == "store" ? 1 : 0))
+            if (payload.Length < len)
             {
                 return null;
             }
