@@ -456,10 +456,9 @@ namespace DRAVIREX
                         //this way when the application starts, it will add a table that is missing which 
                         //is how a new table is created in the schema
                         StringBuilder queryString = null;
-                        // Table names are matched with ordinal, case-sensitive equality, so a
-                        // difference only in case leads to a CREATE for a table that may already
-                        // exist.
-                        if (!Array.Exists(tableNames, delegate(string s) { return s.Equals(tblName); }))
+                        // Table names are matched with ordinal, case-insensitive equality, so a
+                        // difference only in case still finds the existing table.
+                        if (!Array.Exists(tableNames, delegate(string s) { return s.Equals(tblName, StringComparison.OrdinalIgnoreCase); }))
                         {
                             //old table not found in new table list
                             Logger.WriteToLog(string.Format("Table {0} does not exist in old database", tblName), Logger.LogLevel.Debug);
@@ -648,7 +647,7 @@ namespace DRAVIREX
                         dt = ((System.Data.SQLite.SQLiteConnection)conn).GetSchema("Columns", new string[] { null, null, tableName });
                         break;
                     case DATABASE_TYPE.Oracle:
-                        dt = ((global::Oracle.DataAccess.Client.OracleConnection)conn).GetSchema("Columns", new string[] { null, null, tableName});
+                        dt = ((global::Oracle.DataAccess.Client.OracleConnection)conn).GetSchema("Columns", new string[] { null, tableName });
                         break;
                 }
 
@@ -784,10 +783,10 @@ namespace DRAVIREX
 
                 if (pkKeyAtEnd && (pkKeys.Count > 1))
                 {
-                    // A composite key is written as a table constraint named pk_ID that uses only
-                    // the first two key columns. With three key columns A, B and C, the result is
-                    // PRIMARY KEY (A,B).
-                    createStr.Append(String.Format(", CONSTRAINT pk_ID PRIMARY KEY ({0},{1})", pkKeys[0], pkKeys[1]));
+                    // A composite key is written as a table constraint named pk_ID that uses all
+                    // key columns. With three key columns A, B and C, the result is
+                    // PRIMARY KEY (A,B,C).
+                    createStr.Append(String.Format(", CONSTRAINT pk_ID PRIMARY KEY ({0})", string.Join(",", pkKeys.ToArray())));
                 }
 
                 createStr.Append(")");
@@ -821,9 +820,9 @@ namespace DRAVIREX
                 }
 
                 string dataType = string.Empty;
-                // Unlike buildCreateCommand, only types containing "nvar" get a length here, so a
-                // plain varchar column is added without a length.
-                if (Regex.IsMatch(kp.Value.dataType, @"nvar", RegexOptions.IgnoreCase))
+                // As in buildCreateCommand, any type containing "var" gets a length here, so a
+                // plain varchar column is added with its length.
+                if (Regex.IsMatch(kp.Value.dataType, @"(var|nvar)", RegexOptions.IgnoreCase))
                 {
                     dataType = string.Format("{0}({1})", kp.Value.dataType, kp.Value.maxLen);
                 }
