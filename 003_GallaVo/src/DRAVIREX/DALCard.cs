@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using GallaVo.ObroRio;
 
 namespace DRAVIREX
@@ -36,9 +37,9 @@ namespace DRAVIREX
                              contact.ToString() + "," + nonContact.ToString() + "," + 
                              tempTopSingle.ToString() + "," + tempBotSingle.ToString() + "," + 
                              tempTopDouble.ToString() + "," + tempBotDouble.ToString() + "," + 
-                             speedInputSingle.ToString() + "," + speedOutputSingle.ToString() + "," + 
-                             speedInputDouble.ToString() + "," + speedOutputDouble.ToString() + "," + 
-                             lamAdjTopTemp.ToString() + "," + lamAdjBotTemp.ToString() + "," + lamAdjSpeed.ToString() + "," + 
+                             speedInputSingle.ToString(CultureInfo.InvariantCulture) + "," + speedOutputSingle.ToString(CultureInfo.InvariantCulture) + "," + 
+                             speedInputDouble.ToString(CultureInfo.InvariantCulture) + "," + speedOutputDouble.ToString(CultureInfo.InvariantCulture) + "," + 
+                             lamAdjTopTemp.ToString() + "," + lamAdjBotTemp.ToString() + "," + lamAdjSpeed.ToString(CultureInfo.InvariantCulture) + "," + 
                              calTable.ToString() + "," + base.GetDateTime() + ")";
 
                 int num2 = base.DoCmd(str);
