@@ -2408,12 +2408,12 @@ namespace DRAVIREX
 										switch (dc.DataType.ToString())
 										{
 											// Int16 and Int32 values go through text and back to
-											// Int32. A DBNull source value becomes "" and makes
-											// ToInt32 throw a FormatException.
+											// Int32. A DBNull source value stays null in the
+											// target.
 											case "System.Int32":
 											case "System.Int16":
 												value32 = dtSrc.Rows[iRow][value64].ToString();
-												dr[value64] = System.Convert.ToInt32(value32);
+												dr[value64] = dtSrc.Rows[iRow].IsNull(value64) ? (object)DBNull.Value : System.Convert.ToInt32(value32);
 												break;
 											// DateTime values are passed through unchanged, so
 											// DBNull stays null in the target.
@@ -2495,7 +2495,7 @@ namespace DRAVIREX
 									case "System.Int32":
 									case "System.Int16":
 										value32 = dtSrc.Rows[iRow][value64].ToString();
-										dr[value64] = System.Convert.ToInt32(value32);
+										dr[value64] = dtSrc.Rows[iRow].IsNull(value64) ? (object)DBNull.Value : System.Convert.ToInt32(value32);
 										break;
 									case "System.DateTime":
 										dr[value64] = dtSrc.Rows[iRow][value64];
