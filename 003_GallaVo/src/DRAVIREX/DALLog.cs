@@ -232,7 +232,6 @@ namespace DRAVIREX
                 using ( DataSet dst = DataSetFill( cmd.ToString(), "getprnhst" ) )
                 {
                     short actType = 0;
-                    EVENT_CATEGORY eventCategory = Globals.ConvertDataType<EVENT_CATEGORY>( category );
 
                     if ( dst != null )
                     {
@@ -243,7 +242,7 @@ namespace DRAVIREX
                             actType = Globals.ConvertDataType<short>( dst.Tables[0].Rows[i]["ActionType"] );
 
                             rec[i].actionType = Globals.ConvertDataType<EVENT_ACTION_TYPE>( actType );
-                            rec[i].category = eventCategory;
+                            rec[i].category = Globals.ConvertDataType<EVENT_CATEGORY>( Globals.ConvertDataType<short>( dst.Tables[0].Rows[i]["Category"] ) );
                             rec[i].descr = dst.Tables[0].Rows[i]["Descr"].ToString();
                             rec[i].logDate = dst.Tables[0].Rows[i]["LogDate"].ToString();
                             rec[i].logEventID = Globals.ConvertDataType<int>( dst.Tables[0].Rows[i]["LogEventID"] );
