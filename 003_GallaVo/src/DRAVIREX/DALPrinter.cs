@@ -6,6 +6,7 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Text;
 using System.Management;
+using System.Globalization;
 
 using GallaVo.ObroRio;
 
@@ -36,7 +37,7 @@ namespace DRAVIREX
         {
             // WQL escapes a quote with a backslash, not by doubling it, so WMI queries need their
             // own escaper.
-            return value == null ? null : value.Replace("'", "\\'");
+            return value == null ? null : value.Replace("\\", "\\\\").Replace("'", "\\'");
         } // escapeWql
 
         internal int createPrinter(string printerAlias, string printerName, string printerModel, int groupID, int alertContactID,
@@ -122,7 +123,7 @@ namespace DRAVIREX
                     DoCmd("Insert Into tblPrinterMedia (PrinterID, RibbonDescr, RibbonPanelsInitial, RibbonPanelsRemaining, " +
                     "FilmDescr, FilmPanelsInitial, FilmPanelsRemaining,FilmTopTemp, FilmBottomTemp, UpdtDate) Values (" +
                     printerID + ",'" + escapeSql(ribDescr) + "'," + ribInitial + "," + ribRemaining + ",'" + escapeSql(filmDescr) + "'," + filmInitial + "," + 
-                    filmRemaining + "," + filmTopTemp + "," + filmBotTemp + "," + GetDateTime() + ")");
+                    filmRemaining + "," + filmTopTemp.ToString(CultureInfo.InvariantCulture) + "," + filmBotTemp.ToString(CultureInfo.InvariantCulture) + "," + GetDateTime() + ")");
 
                 if (retVal == 0)
                 {
@@ -153,7 +154,7 @@ namespace DRAVIREX
                     "FilmDescr, FilmPanelsInitial, FilmPanelsRemaining,FilmTopTemp, FilmBottomTemp, LamTopDescr, LamTopPanelsInitial, " +
                     "LamTopPanelsRemaining, LamBotDescr, LamBotPanelsInitial, LamBotPanelsRemaining, UpdtDate) Values (" +
                     printerID + ",'" + escapeSql(ribDescr) + "'," + ribInitial + "," + ribRemaining + ",'" + escapeSql(filmDescr) + "'," + filmInitial + "," +
-                        filmRemaining + "," + filmTopTemp + "," + filmBotTemp + ",'" + escapeSql(lamTopDescr) + "'," + lamTopInitial + "," + lamTopRemaining + ",'" +
+                        filmRemaining + "," + filmTopTemp.ToString(CultureInfo.InvariantCulture) + "," + filmBotTemp.ToString(CultureInfo.InvariantCulture) + ",'" + escapeSql(lamTopDescr) + "'," + lamTopInitial + "," + lamTopRemaining + ",'" +
                         escapeSql(lamBotDescr) + "'," + lamBotInitial + "," + lamBotRemaining + "," + GetDateTime() + ")");
 
                 if (retVal == 0)
@@ -1346,8 +1347,8 @@ namespace DRAVIREX
             {
                 int numRows = DoCmd("Update tblPrinterMedia Set RibbonDescr = '" + escapeSql(ribbonDescr) + "', RibbonPanelsInitial = " + ribbonPanelsInitial +
                     ", RibbonPanelsRemaining = " + ribbonpanelsRemaining + ", FilmDescr = '" + escapeSql(filmDescr) + "', FilmPanelsInitial = " + filmPanelsInitial +
-                    ", FilmPanelsRemaining = " + filmPanelsRemaining + ", FilmTopTemp = " + filmTopTemp +
-                    ", FilmBottomTemp = " + filmBotTemp + ", UpdtDate = " + GetDateTime() + " Where PrinterID = " + printerID);
+                    ", FilmPanelsRemaining = " + filmPanelsRemaining + ", FilmTopTemp = " + filmTopTemp.ToString(CultureInfo.InvariantCulture) +
+                    ", FilmBottomTemp = " + filmBotTemp.ToString(CultureInfo.InvariantCulture) + ", UpdtDate = " + GetDateTime() + " Where PrinterID = " + printerID);
 
                 if (numRows == 0)
                 {
@@ -1372,7 +1373,7 @@ namespace DRAVIREX
             {
                 int numRows = DoCmd("Update tblPrinterMedia Set RibbonDescr = '" + escapeSql(ribbonDescr) + "', RibbonPanelsInitial = " + ribbonPanelsInitial +
                     ", RibbonPanelsRemaining = " + ribbonpanelsRemaining + ", FilmDescr = '" + escapeSql(filmDescr) + "', FilmPanelsInitial = " + filmPanelsInitial +
-                    ", FilmPanelsRemaining = " + filmPanelsRemaining + ", FilmTopTemp = " + filmTopTemp + ", FilmBottomTemp = " + filmBotTemp +
+                    ", FilmPanelsRemaining = " + filmPanelsRemaining + ", FilmTopTemp = " + filmTopTemp.ToString(CultureInfo.InvariantCulture) + ", FilmBottomTemp = " + filmBotTemp.ToString(CultureInfo.InvariantCulture) +
                     ", LamTopDescr = '" + escapeSql(lamTopDescr) + "', LamTopPanelsInitial = " + lamTopPanelsInitial + ", LamTopPanelsRemaining = " +
                     lamTopPanelsRemaining + ", LamBotDescr = '" + escapeSql(lamBotDescr) + "', LamBotPanelsInitial = " + lamBotPanelsInitial +
                     ", LamBotPanelsRemaining = " + lamBotPanelsRemaining + ", UpdtDate = " + GetDateTime() + " Where PrinterID = " + printerID);
