@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using GallaVo.ObroRio;
 
 namespace DRAVIREX
@@ -50,8 +51,8 @@ namespace DRAVIREX
                     throw new ArgumentException("Invalid Next Media ID");
 
                 int ret = base.DoCmd("Insert Into tblMedia (MediaID,MediaType,Descr,OEM,InitialSize,Thickness,Width,Registration, LamTopTemp,LamBotTemp,LamSpeed,CreateDate) Values (" +
-                          mediaID.ToString() + "," + mediaType.ToString() + ",'" + sqlText(descr) + "','" + sqlText(oem) + "'," + initialSize.ToString() + "," + thickness.ToString() + ",'" + sqlText(width) + "','" + sqlText(registration) + "'," +
-                          lamTopTemp.ToString() + "," + lamBotTemp.ToString() + "," + lamSpeed.ToString() + "," + GetDateTime() + ")");
+                          mediaID.ToString() + "," + mediaType.ToString() + ",'" + sqlText(descr) + "','" + sqlText(oem) + "'," + initialSize.ToString() + "," + thickness.ToString(CultureInfo.InvariantCulture) + ",'" + sqlText(width) + "','" + sqlText(registration) + "'," +
+                          lamTopTemp.ToString() + "," + lamBotTemp.ToString() + "," + lamSpeed.ToString(CultureInfo.InvariantCulture) + "," + GetDateTime() + ")");
                 // DoCmd returning 0 means no row was written. This is turned into an exception so
                 // the stored id is not advanced for a row that does not exist.
                 if (ret == 0)
@@ -99,8 +100,8 @@ namespace DRAVIREX
                 // Same as the overload above, but this one also stores PrinterType. The other
                 // overload leaves that column out of the insert.
                 int ret = base.DoCmd("Insert Into tblMedia (MediaID,MediaType,Descr,OEM,InitialSize,Thickness,Width,Registration, LamTopTemp,LamBotTemp,LamSpeed,PrinterType,CreateDate) Values (" +
-                          mediaID.ToString() + "," + mediaType.ToString() + ",'" + sqlText(descr) + "','" + sqlText(oem) + "'," + initialSize.ToString() + "," + thickness.ToString() + ",'" + sqlText(width) + "','" + sqlText(registration) + "'," +
-                          lamTopTemp.ToString() + "," + lamBotTemp.ToString() + "," + lamSpeed.ToString() + "," + printerType.ToString() + "," + GetDateTime() + ")");
+                          mediaID.ToString() + "," + mediaType.ToString() + ",'" + sqlText(descr) + "','" + sqlText(oem) + "'," + initialSize.ToString() + "," + thickness.ToString(CultureInfo.InvariantCulture) + ",'" + sqlText(width) + "','" + sqlText(registration) + "'," +
+                          lamTopTemp.ToString() + "," + lamBotTemp.ToString() + "," + lamSpeed.ToString(CultureInfo.InvariantCulture) + "," + printerType.ToString() + "," + GetDateTime() + ")");
                 if (ret == 0)
                     throw new ArgumentException("Media not added [" + descr + "]");
 
