@@ -105,6 +105,10 @@ namespace DRAVIREX
                             sql.Open();
                             update(false);
                         }
+                        else
+                        {
+                            throw;
+                        }
                     }
                     // Whichever key unlocked the file, it now uses the current key. The cached
                     // string and the static flag are updated so other instances open with it
