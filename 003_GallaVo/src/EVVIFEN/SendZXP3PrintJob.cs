@@ -290,8 +290,8 @@ namespace EVVIFEN
                                     {
                                         bool isGray = false;
                                         // monoData is read as a BMP file: offset 28 is bits per
-                                        // pixel, 18 and 22 are width and height, and byte 10 is
-                                        // the low byte of the pixel-data offset. An 8bpp image is
+                                        // pixel, 18 and 22 are width and height, and offset 10 is
+                                        // the 32-bit pixel-data offset. An 8bpp image is
                                         // treated as gray dye and is dithered. Any other depth is
                                         // handled as 1bpp.
                                         if (monoData[28] == 8) // 8bpp
@@ -305,11 +305,11 @@ namespace EVVIFEN
                                         int h = BitConverter.ToInt32(monoData, 22);
 
                                         Logger.WriteToLog(string.Format("Z3SDK:SendZXP3PrintJob:rasterizeImage - width:{0}, height:{1}", w, h), Logger.LogLevel.Error);
-                                        // Only the single byte at offset 10 is used, so this
-                                        // strips headers up to 255 bytes long. The resulting
+                                        // The full 32-bit value at offset 10 is used, so this
+                                        // strips headers of any length. The resulting
                                         // tmpArr holds the pixel rows only.
-                                        tmpArr = new byte[monoData.Length - monoData[10]];
-                                        Array.Copy(monoData, monoData[10], tmpArr, 0, tmpArr.Length);
+                                        tmpArr = new byte[monoData.Length - BitConverter.ToInt32(monoData, 10)];
+                                        Array.Copy(monoData, BitConverter.ToInt32(monoData, 10), tmpArr, 0, tmpArr.Length);
 
                                         int size = 0;
                                         IntPtr kData = IntPtr.Zero, p24Bpp = IntPtr.Zero;
