@@ -769,6 +769,14 @@ namespace EVVIFEN
                 msg = string.Format("Z3SDK:SendZXP3PrintJob:sendBufferData - dataWritten:{0}", totalBytes);
                 Logger.WriteToLog(msg, Logger.LogLevel.Info);
               }
+              else
+              {
+                err = transferFailed;
+              }
+            }
+            else
+            {
+              err = transferFailed;
             }
 
           }
