@@ -213,12 +213,13 @@ namespace EVVIFEN
                                         int size = Convert.ToInt16(responseData.Substring(indx, wrkIndx - indx));
 
                                         // Collect the content
-                                        cntBytesRecd = 0;
                                         // The body is read into a buffer of exactly the announced
-                                        // size. The count restarts at zero, so it measures body
-                                        // bytes read after the header chunk.
-                                        responseBuffer = new byte[size];
-                                        while (true)
+                                        // size. The count starts with the body bytes that arrived
+                                        // with the header chunk.
+                                        byte[] bodyBuffer = new byte[size];
+                                        cntBytesRecd = copyInitialBody(responseBuffer, cntBytesRecd, responseData, bodyBuffer);
+                                        responseBuffer = bodyBuffer;
+                                        while (cntBytesRecd < size)
                                         {
                                             int iRx = socket.Receive(responseBuffer, cntBytesRecd, size - cntBytesRecd, SocketFlags.None);
                                             // A return of zero means the peer closed the
@@ -859,9 +860,10 @@ namespace EVVIFEN
                                         int size = Convert.ToInt16(responseData.Substring(indx, wrkIndx - indx));
 
                                         // Collect the content
-                                        cntBytesRecd = 0;
-                                        responseBuffer = new byte[size];
-                                        while (true)
+                                        byte[] bodyBuffer = new byte[size];
+                                        cntBytesRecd = copyInitialBody(responseBuffer, cntBytesRecd, responseData, bodyBuffer);
+                                        responseBuffer = bodyBuffer;
+                                        while (cntBytesRecd < size)
                                         {
                                             int iRx = socket.Receive(responseBuffer, cntBytesRecd, size - cntBytesRecd, SocketFlags.None);
                                             if ((iRx == -1) || (iRx == 0))
@@ -1048,9 +1050,10 @@ namespace EVVIFEN
                                         int size = Convert.ToInt16(responseData.Substring(indx, wrkIndx - indx));
 
                                         // Collect the content
-                                        cntBytesRecd = 0;
-                                        responseBuffer = new byte[size];
-                                        while (true)
+                                        byte[] bodyBuffer = new byte[size];
+                                        cntBytesRecd = copyInitialBody(responseBuffer, cntBytesRecd, responseData, bodyBuffer);
+                                        responseBuffer = bodyBuffer;
+                                        while (cntBytesRecd < size)
                                         {
                                             int iRx = socket.Receive(responseBuffer, cntBytesRecd, size - cntBytesRecd, SocketFlags.None);
                                             if ((iRx == -1) || (iRx == 0))
@@ -1134,6 +1137,16 @@ namespace EVVIFEN
 
 
                 return ret;
+            }
+
+            private static int copyInitialBody(byte[] chunk, int chunkLen, string chunkText, byte[] body)
+            {
+                int hdrEnd = chunkText.IndexOf("\r\n\r\n");
+                if (hdrEnd < 0)
+                    return 0;
+                int count = Math.Min(chunkLen - (hdrEnd + 4), body.Length);
+                Array.Copy(chunk, hdrEnd + 4, body, 0, count);
+                return count;
             }
 
             public void GetLaminatorFirmware(ref LAMINATOR_PARAMS lp)
