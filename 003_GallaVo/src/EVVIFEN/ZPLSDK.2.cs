@@ -644,7 +644,8 @@ namespace EVVIFEN
         }
 
         /// <summary>
-        /// Writes and lookups through TryGetValue are serialized on syncRoot.
+        /// Writes and lookups are serialized on syncRoot. The Keys and Values views and the
+        /// enumerators are not.
         /// </summary>
         class SafeDictionary<TKey, TValue> : IDictionary<TKey, TValue>
         {
@@ -661,7 +662,10 @@ namespace EVVIFEN
 
             public bool ContainsKey(TKey key)
             {
-                return d.ContainsKey(key);
+                lock (syncRoot)
+                {
+                    return d.ContainsKey(key);
+                }
             }
 
             public ICollection<TKey> Keys
@@ -710,7 +714,10 @@ namespace EVVIFEN
             {
                 get
                 {
-                    return d[key];
+                    lock (syncRoot)
+                    {
+                        return d[key];
+                    }
                 }
                 set
                 {
@@ -752,7 +759,7 @@ namespace EVVIFEN
 
             public int Count
             {
-                get { return d.Count; }
+                get { lock (syncRoot) { return d.Count; } }
             }
 
             public bool IsReadOnly
