@@ -1118,9 +1118,8 @@ namespace GallaVo
             // ---------------------------------------------------------------
             public bool CancelPrintJob(int zpsActionID, JOB_STATE jobState, PRINT_JOB_REC pRec, bool byUser)
             {
-                // Only a Pending cancel sets the result to true here; a Held-only cancel that
-                // succeeds still returns false, and a missing job in either state throws rather
-                // than returning false.
+                // A successful Pending or Held cancel sets the result to true here, and a missing
+                // job in either state throws rather than returning false.
                 bool r = false;
 
                 // One state can be cancelled at a time to prevent data loss
@@ -1154,6 +1153,8 @@ namespace GallaVo
                         {
                             throw new COMException("Action ID not found", 13003);
                         }
+
+                        r = true;
                     }
                 }
                 else
