@@ -824,8 +824,10 @@ namespace GallaVo
                         using (StringReader stringReader = new StringReader(configData))
                         using (XmlReader xmlReader = XmlReader.Create(stringReader))
                         {
-                            while (xmlReader.Read())
+                            bool skipRead = false;
+                            while (skipRead || xmlReader.Read())
                             {
+                                skipRead = false;
                                 switch (xmlReader.NodeType)
                                 {
                                     case XmlNodeType.Element:
@@ -833,21 +835,27 @@ namespace GallaVo
                                         {
                                             case "connection_string":
                                                 connectionString = xmlReader.ReadInnerXml();
+                                                skipRead = true;
                                                 break;
                                             case "database_type":
                                                 databaseType = xmlReader.ReadInnerXml();
+                                                skipRead = true;
                                                 break;
                                             case "display_group":
                                                 displayGroup = xmlReader.ReadInnerXml();
+                                                skipRead = true;
                                                 break;
                                             case "msg_level":
                                                 msgLevel = xmlReader.ReadInnerXml();
+                                                skipRead = true;
                                                 break;
                                             case "working_path":
                                                 workingPath = xmlReader.ReadInnerXml();
+                                                skipRead = true;
                                                 break;
                                             case "print_manager_address":
                                                 printManagerAddr = xmlReader.ReadInnerXml();
+                                                skipRead = true;
                                                 break;
                                             case "http_port":
                                                 int port = 0;
@@ -858,6 +866,7 @@ namespace GallaVo
                                                 {
                                                     httpPort = port;
                                                 }
+                                                skipRead = true;
                                                 break;
                                         }
                                         break;

@@ -374,8 +374,10 @@ namespace DRAVIREX
 					{
 						using (XmlReader reader = XmlReader.Create(stringReader))
 						{
-							while (reader.Read())
+							bool skipRead = false;
+							while (skipRead || reader.Read())
 							{
+								skipRead = false;
 								switch (reader.NodeType)
 								{
 									case XmlNodeType.Element:
@@ -383,9 +385,11 @@ namespace DRAVIREX
 										{
 											case "connection_string":
 												this._cnString = reader.ReadInnerXml();
+												skipRead = true;
 												break;
 											case "database_type":
 												this._dbType = reader.ReadInnerXml();
+												skipRead = true;
 												break;
 											default:
 												break;
