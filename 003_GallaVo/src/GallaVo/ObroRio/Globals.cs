@@ -159,7 +159,7 @@ namespace GallaVo.ObroRio
                             r = 1;
                             break;
                         default:
-                            r = 0;
+                            r = default(T);
                             break;
                     }
 
