@@ -834,27 +834,27 @@ namespace GallaVo
                                         switch (xmlReader.Name)
                                         {
                                             case "connection_string":
-                                                connectionString = xmlReader.ReadInnerXml();
+                                                connectionString = xmlReader.ReadElementContentAsString();
                                                 skipRead = true;
                                                 break;
                                             case "database_type":
-                                                databaseType = xmlReader.ReadInnerXml();
+                                                databaseType = xmlReader.ReadElementContentAsString();
                                                 skipRead = true;
                                                 break;
                                             case "display_group":
-                                                displayGroup = xmlReader.ReadInnerXml();
+                                                displayGroup = xmlReader.ReadElementContentAsString();
                                                 skipRead = true;
                                                 break;
                                             case "msg_level":
-                                                msgLevel = xmlReader.ReadInnerXml();
+                                                msgLevel = xmlReader.ReadElementContentAsString();
                                                 skipRead = true;
                                                 break;
                                             case "working_path":
-                                                workingPath = xmlReader.ReadInnerXml();
+                                                workingPath = xmlReader.ReadElementContentAsString();
                                                 skipRead = true;
                                                 break;
                                             case "print_manager_address":
-                                                printManagerAddr = xmlReader.ReadInnerXml();
+                                                printManagerAddr = xmlReader.ReadElementContentAsString();
                                                 skipRead = true;
                                                 break;
                                             case "http_port":
@@ -862,7 +862,7 @@ namespace GallaVo
                                                 // TryParse avoids an exception for text such as
                                                 // "abc" or an empty element. In that case the port
                                                 // simply keeps -1.
-                                                if (Int32.TryParse(xmlReader.ReadInnerXml(), out port))
+                                                if (Int32.TryParse(xmlReader.ReadElementContentAsString(), out port))
                                                 {
                                                     httpPort = port;
                                                 }
@@ -1009,23 +1009,23 @@ namespace GallaVo
                                 {
                                     XmlNodeList x = doc.GetElementsByTagName("database_type");
                                     // Only the first matching element is changed, and the element
-                                    // must already exist in the file. The value is set as inner
-                                    // XML, so it is parsed as markup and not escaped as text.
-                                    x[0].InnerXml = databaseType;
+                                    // must already exist in the file. The value is set as text,
+                                    // so markup characters in it are escaped.
+                                    x[0].InnerText = databaseType;
                                     isChanged = true;
                                 }
 
                                 if (string.IsNullOrEmpty(connectionString) == false)
                                 {
                                     XmlNodeList x = doc.GetElementsByTagName("connection_string");
-                                    x[0].InnerXml = connectionString;
+                                    x[0].InnerText = connectionString;
                                     isChanged = true;
                                 }
 
                                 if (string.IsNullOrEmpty(workingPath) == false)
                                 {
                                     XmlNodeList x = doc.GetElementsByTagName("working_path");
-                                    x[0].InnerXml = workingPath;
+                                    x[0].InnerText = workingPath;
                                     isChanged = true;
                                 }
 
@@ -1035,14 +1035,14 @@ namespace GallaVo
                                     // Display group and message level are always stored in lower
                                     // case, e.g. "Debug" is written as "debug". The other settings
                                     // keep their case.
-                                    x[0].InnerXml = displayGroup.ToLower();
+                                    x[0].InnerText = displayGroup.ToLower();
                                     isChanged = true;
                                 }
 
                                 if (string.IsNullOrEmpty(msgLevel) == false)
                                 {
                                     XmlNodeList x = doc.GetElementsByTagName("msg_level");
-                                    x[0].InnerXml = msgLevel.ToLower();
+                                    x[0].InnerText = msgLevel.ToLower();
                                     isChanged = true;
                                 }
 

@@ -421,7 +421,7 @@ namespace GallaVo
                                             // one wins; if none appears, an empty string is
                                             // returned.
                                             case "working_path":
-                                                workingPath = xr.ReadInnerXml();
+                                                workingPath = xr.ReadElementContentAsString();
                                                 break;
                                         }
                                     }

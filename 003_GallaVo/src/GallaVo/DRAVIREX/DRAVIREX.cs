@@ -384,11 +384,11 @@ namespace DRAVIREX
 										switch (reader.Name)
 										{
 											case "connection_string":
-												this._cnString = reader.ReadInnerXml();
+												this._cnString = reader.ReadElementContentAsString();
 												skipRead = true;
 												break;
 											case "database_type":
-												this._dbType = reader.ReadInnerXml();
+												this._dbType = reader.ReadElementContentAsString();
 												skipRead = true;
 												break;
 											default:
