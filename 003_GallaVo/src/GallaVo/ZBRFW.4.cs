@@ -45,21 +45,21 @@ namespace GallaVo
 									XmlNodeList node = cfgXmlDoc.GetElementsByTagName("database_type");
 									// The existing file must already contain this element. If it
 									// is missing, node[0] throws before anything is written.
-									node[0].InnerXml = databaseType;
+									node[0].InnerText = databaseType;
 									isChanged = true;
 								}
 
 								if (!string.IsNullOrEmpty(connectionString))
 								{
 									XmlNodeList node = cfgXmlDoc.GetElementsByTagName("connection_string");
-									node[0].InnerXml = connectionString;
+									node[0].InnerText = connectionString;
 									isChanged = true;
 								}
 
 								if (!string.IsNullOrEmpty(workingPath))
 								{
 									XmlNodeList node = cfgXmlDoc.GetElementsByTagName("working_path");
-									node[0].InnerXml = workingPath;
+									node[0].InnerText = workingPath;
 									isChanged = true;
 								}
 
@@ -67,7 +67,7 @@ namespace GallaVo
 								{
 									XmlNodeList node = cfgXmlDoc.GetElementsByTagName("display_group");
 									//display_group should always be lower case
-									node[0].InnerXml = displayGroup.ToLower();
+									node[0].InnerText = displayGroup.ToLower();
 									isChanged = true;
 								}
 
@@ -75,7 +75,7 @@ namespace GallaVo
 								{
 									XmlNodeList node = cfgXmlDoc.GetElementsByTagName("msg_level");
 									//msg_level should always be lower case
-									node[0].InnerXml = msgLevel.ToLower();
+									node[0].InnerText = msgLevel.ToLower();
 									isChanged = true;
 								}
 
@@ -102,7 +102,7 @@ namespace GallaVo
 									}
 									else
 									{
-										node[0].InnerXml = printManagerAddr;
+										node[0].InnerText = printManagerAddr;
 										isChanged = true;
 									}
 								}
