@@ -1254,9 +1254,9 @@ namespace GallaVo
                     if (strict)
                     {
                         // Strict mode is a whole-string, case-insensitive match. The printer's
-                        // ribbon description is used as the pattern, so any regex metacharacters
-                        // in it are read as regex syntax rather than literal text.
-                        if (Regex.IsMatch(qRibDesc, string.Format(@"^{0}$", prnRibDesc), RegexOptions.IgnoreCase))
+                        // ribbon description is escaped before use as the pattern, so any regex
+                        // metacharacters in it are matched as literal text.
+                        if (Regex.IsMatch(qRibDesc, string.Format(@"^{0}$", Regex.Escape(prnRibDesc)), RegexOptions.IgnoreCase))
                         {
                             retValue = true;
                         }
