@@ -300,11 +300,12 @@ namespace GallaVo
 
                                         strMsg = string.Format("BLLJob:ProcessJobs:SendJob - Duplicate StartAction, Canceling zpsActionID:{0}, printer:{1}, queue:{2}", zpsActionID, printerAlias, queueName);
                                         ObroRio.Logger.WriteToLog(strMsg, ObroRio.Logger.LogLevel.Error);
-                                        // The action ID passed is 0, not the action ID of the
-                                        // duplicate job. done stays false after this case, so the
-                                        // loop runs again and its next pass is bounded by
-                                        // chkdPrinters against maxJobs.
+                                        // Action ID 0 cancels every unfinished job on this
+                                        // printer, the prior instance included. done stays false
+                                        // after this case, so the loop runs again and its next
+                                        // pass is bounded by chkdPrinters against maxJobs.
                                         sdk.CancelJob(0, false);
+                                        chkdPrinters++;
                                         break;
 
                                     // The job is deleted only if it was never built or already has
@@ -313,6 +314,7 @@ namespace GallaVo
                                     // queue.
                                     case 65008:// Did not get an ARQ from Printer.  Printer may have been disconnected.
 
+                                        chkdPrinters++;
                                         handleJobException(queueName, zpsActionID, jobBuilt, COMExcep.Message);
                                         break;
 
@@ -336,6 +338,7 @@ namespace GallaVo
                             }
                             catch (System.Exception ExSend)
                             {
+                                chkdPrinters++;
                                 handleJobException(queueName, zpsActionID, jobBuilt, ExSend.Message);
                                 strMsg = string.Format("BLLJob:ProcessJobs:SendJob(0) - zpsActionID:{0}, Exception:{1}", zpsActionID, ExSend.ToString());
                                 ObroRio.Logger.WriteToLog(strMsg, ObroRio.Logger.LogLevel.Error);
