@@ -155,10 +155,10 @@ namespace GallaVo
                 }
                 catch (Exception ex)
                 {
-                    // Unlike the other members, this catch does not rethrow. A missing description
-                    // or a DAL failure is only logged, and rec is returned as the caller passed it
-                    // in, so the caller cannot tell that nothing was loaded.
+                    // As in the other members, a missing description or a DAL failure is logged
+                    // and then rethrown, so the caller can tell that nothing was loaded.
                     Logger.WriteToLog(ex.ToString(), Logger.LogLevel.Error);
+                    throw;
                 }
             }
             //---------------------------------------------------//
