@@ -150,9 +150,8 @@ namespace GallaVo
                         }
                         else
                         {
-                            // When already connected, only the alarm description is refreshed. The
-                            // _alarm code keeps the value it was given at this call's start, which
-                            // is 0.
+                            // When already connected, the alarm code and description are refreshed.
+                            _alarm = _sdk.alarm;
                             _alarmDescr = _sdk.alarmDescr;
                             result = true;
                         }
@@ -246,6 +245,7 @@ namespace GallaVo
                             finally
                             {
                                 _sdk.Disconnect();
+                                _isConnected = false;
                             }
                         }
                     }
