@@ -107,6 +107,19 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
         }
     }
 
+    [Fact]
+    public void Series3_AddedPrinter_HasTheNetworkOfItsWebPages()
+    {
+        var net = new PRINTER_NETWORK_REC();
+        using (var p = new ZBRFW.BLLPrinter())
+        {
+            p.Add(PrinterDeviceFixture.Series3, "S3-Printer", "ZXP Series 3");
+            p.GetNetworkRec(PrinterDeviceFixture.Series3, ref net);
+        }
+
+        Assert.Equal("255.0.0.0 127.0.0.1 02:00:7F:00:00:21", string.Join(" ", net.submask, net.gateway, net.macAddress));
+    }
+
     [Theory, MemberData(nameof(Printers))]
     public void Print_TwoSidedColourCard_IsDone(string model, string address)
     {

@@ -2,14 +2,13 @@
 using System.IO;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace PrinterDevice
 {
     /// <summary>
     /// The network module's web pages the Series 3 driver reads: firmware (/en/mnt/), address,
     /// mask and gateway (/en/status/sysstat.htm), MAC (/en/mnt/sysinfo.htm), and its restart
-    /// (/en/mnt/reset.htm). The headers go out before the body, as the driver reads them apart.
+    /// (/en/mnt/reset.htm). Headers and body go out in one write, as a device sends them.
     /// </summary>
     internal partial class Device
     {
@@ -46,10 +45,10 @@ namespace PrinterDevice
             byte[] head = Encoding.ASCII.GetBytes(string.Format(
                 "HTTP/1.1 {0}\r\nContent-Type: text/html\r\nContent-Length: {1}\r\nAccept-Ranges: bytes\r\nConnection: close\r\n\r\n",
                 body == null ? "404 Not Found" : "200 OK", content.Length));
-            stream.Write(head, 0, head.Length);
-            stream.Flush();
-            Thread.Sleep(200);
-            stream.Write(content, 0, content.Length);
+            byte[] reply = new byte[head.Length + content.Length];
+            head.CopyTo(reply, 0);
+            content.CopyTo(reply, head.Length);
+            stream.Write(reply, 0, reply.Length);
         }
     }
 }
