@@ -195,6 +195,10 @@ namespace Tests
                 Assert.Null(new ZBRFW.ZBRFile().ReadData(id, 1, out bytes));
 
                 Assert.Throws<ArgumentException>(() => job.CancelPrintJob(id, JOB_STATE.Pending, null, true));
+
+                int held = addJob("JT-Cancel", "JT HELD");
+                job.UpdateJobPriority(held, -1);
+                Assert.True(job.CancelPrintJob(held, JOB_STATE.Held, null, true));
             }
             deleteQueue("JT-Cancel");
         }

@@ -26,7 +26,7 @@ namespace Tests
         const string Addr = PrintManagerFixture.Addr;
         readonly PrintMgr.Interface _pm = new PrintMgr.Interface(Addr, PrintManagerFixture.Port);
 
-        const string Template = "<?xml version='1.0'?>\r\n<template name='{0}'>\r\n<text field='name' x='10' />\r\n<graphic field='photo' />\r\n<track field='t1' />\r\n</template>\r\n";
+        const string Template = "<?xml version='1.0'?>\r\n<template name='{0}'>\r\n<text field='name' x='10'>Müller</text>\r\n<graphic field='photo' />\r\n<track field='t1' />\r\n</template>\r\n";
 
         string StoreTemplate(string name)
         {
@@ -92,7 +92,7 @@ namespace Tests
             TEMPLATE_DETAIL[] detail = null;
             Assert.Equal(3, _pm.BuildTemplateDetailList(_pm.RequestTemplateData(name), ref detail));
             Assert.Equal(new[] { "text", "graphic", "track" }, detail.Select(d => d.node));
-            detail[0].data = "Ada";
+            detail[0].data = "Ada & Co";
             detail[1].data = "/tmp/photo.bmp";
             RESPONSE resp = _pm.SubmitDataDocument(_pm.BuildDataDocument(name, false, DATA_FORMAT.XML, detail), DATA_FORMAT.XML);
             Assert.Equal("0", resp.errCode);
