@@ -32,7 +32,7 @@ namespace DRAVIREX
 			try
 			{
 				// create the admin
-				int test = DoCmd("Insert Into tblAdmin " +
+				int rows = DoCmd("Insert Into tblAdmin " +
 					"(AdminID, Heartbeat, MailServer, EmailFrom, MailUserName, MailUserPassword, SMTPPort, CreateDate) " +
 					"Values (" +
 					adminID.ToString() + "," +
@@ -43,7 +43,7 @@ namespace DRAVIREX
 					"'" + SqlEscape(mailUserPassword) + "'," +
 					smtpPort.ToString() + "," +
 					base.GetDateTime() + ")");
-				if (test==0) throw new System.ArgumentException("Admin not created");
+				if (rows==0) throw new System.ArgumentException("Admin not created");
 			}
 			catch(System.Exception e)
 			{
@@ -175,7 +175,7 @@ namespace DRAVIREX
 		/// <param name="value">Value of field</param>
 		public int UpdateField(ADMIN_FIELD field, object value)
 		{
-			int test = 0;
+			int rows = 0;
 			
 			try
 			{
@@ -211,7 +211,7 @@ namespace DRAVIREX
 				// The trailing comma from each case joins the field to the UpdtDate assignment.
 				cmdSql += " UpdtDate = " + base.GetDateTime();
 		
-				test = DoCmd(cmdSql);
+				rows = DoCmd(cmdSql);
             }
             catch(System.Exception e)
             {
@@ -221,7 +221,7 @@ namespace DRAVIREX
 
 			
 			// Returns the affected row count; unlike the other updates, zero does not throw.
-			return test;
+			return rows;
 		}
 
 		//==================================================================================================
@@ -236,8 +236,8 @@ namespace DRAVIREX
 			{
 				// A null argument throws NullReferenceException on ToString, which is logged and
 				// rethrown.
-				int test = DoCmd("Update tblAdmin Set MailServer = '" + SqlEscape(mailServer.ToString()) + "', EmailFrom = '" + SqlEscape(emailFrom.ToString()) + "', UpdtDate = " + base.GetDateTime() + " Where AdminID = 1");
-				if (test==0) throw new System.ArgumentException("Mail Server not set");
+				int rows = DoCmd("Update tblAdmin Set MailServer = '" + SqlEscape(mailServer.ToString()) + "', EmailFrom = '" + SqlEscape(emailFrom.ToString()) + "', UpdtDate = " + base.GetDateTime() + " Where AdminID = 1");
+				if (rows==0) throw new System.ArgumentException("Mail Server not set");
 			}
 			catch(System.Exception e)
 			{
@@ -255,8 +255,8 @@ namespace DRAVIREX
 		{
 			try
 			{
-				int test = DoCmd("Update tblAdmin Set MailServer = '" + SqlEscape(mailServer.ToString()) + "', EmailFrom = '" + SqlEscape(emailFrom.ToString()) + "', MailUserName = '" + SqlEscape(mailUserName.ToString()) + "', MailUserPassword = '" + SqlEscape(mailUserPassword.ToString()) + "', SMTPPort = " + smtpPort.ToString() + ", UpdtDate = " + base.GetDateTime() + " Where AdminID = 1");
-				if (test==0) throw new System.ArgumentException("Mail Server not set");
+				int rows = DoCmd("Update tblAdmin Set MailServer = '" + SqlEscape(mailServer.ToString()) + "', EmailFrom = '" + SqlEscape(emailFrom.ToString()) + "', MailUserName = '" + SqlEscape(mailUserName.ToString()) + "', MailUserPassword = '" + SqlEscape(mailUserPassword.ToString()) + "', SMTPPort = " + smtpPort.ToString() + ", UpdtDate = " + base.GetDateTime() + " Where AdminID = 1");
+				if (rows==0) throw new System.ArgumentException("Mail Server not set");
 			}
 			catch(System.Exception e)
 			{

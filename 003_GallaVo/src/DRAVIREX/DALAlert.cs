@@ -45,7 +45,7 @@ namespace DRAVIREX
 				// lookup went wrong rather than the table being empty.
 				if (alertID==0) throw new System.ArgumentException("Invalid Alert ID");
 
-				int test = DoCmd("Insert Into tblAlert " +
+				int rows = DoCmd("Insert Into tblAlert " +
 					"(AlertID,PrinterID,AlertContact,AlertEmail,AlertPhone,AlertMobilePhone,AlertMsg,AlertDate) " +
 					"Values (" +
 					alertID.ToString() + "," +
@@ -58,7 +58,7 @@ namespace DRAVIREX
 					base.GetDateTime() + ")");
 				// DoCmd returns the affected row count; zero means nothing was inserted, and that
 				// is treated as an error.
-				if (test==0) throw new System.ArgumentException("Alert not added [" + printerID + "]");
+				if (rows==0) throw new System.ArgumentException("Alert not added [" + printerID + "]");
 
 				// Runs only after a successful insert. Its failures are logged and swallowed, so
 				// the alert stays even if the ID table lags behind.
@@ -293,7 +293,7 @@ namespace DRAVIREX
 				int alertContactID = getNextAlertContactID();
 				if (alertContactID == 0) throw new System.ArgumentException("Invalid Alert Contact ID");
 
-				int test = DoCmd("Insert Into tblAlertContact " +
+				int rows = DoCmd("Insert Into tblAlertContact " +
 					"(AlertContactID, Contact, Email, Phone, MobilePhone, CreateDate) " +
 					"Values (" +
 					alertContactID.ToString() + "," +
@@ -304,7 +304,7 @@ namespace DRAVIREX
 					base.GetDateTime() + ")");
 				// The bool result is only ever true; every failure path throws instead of
 				// returning false.
-				if (test==0) throw new System.ArgumentException("Alert Contact not added [" + contact + "]");
+				if (rows==0) throw new System.ArgumentException("Alert Contact not added [" + contact + "]");
 
 				updateAlertContactID(alertContactID);
 
@@ -331,8 +331,8 @@ namespace DRAVIREX
 			{
 				// A soft delete: the row stays and DeleteDate is stamped. Every row with this
 				// contact name is marked, even ones that were already deleted.
-				int test = DoCmd("Update tblAlertContact Set DeleteDate = " + base.GetDateTime() + " Where Contact = '" + SqlEscape(contact) + "'");
-				if (test==0) throw new System.ArgumentException("Alert Contact not deleted");
+				int rows = DoCmd("Update tblAlertContact Set DeleteDate = " + base.GetDateTime() + " Where Contact = '" + SqlEscape(contact) + "'");
+				if (rows==0) throw new System.ArgumentException("Alert Contact not deleted");
 			}
 			catch(System.Exception e)
 			{
@@ -536,8 +536,8 @@ namespace DRAVIREX
 				// throws below.
 				string cmdSql = "Update tblAlertContact Set Email = '" + SqlEscape(email) + "', Phone = '" + SqlEscape(phone) + "', MobilePhone = '" + SqlEscape(mobilePhone) + "', UpdtDate = " + base.GetDateTime() + " Where Contact = '" + SqlEscape(contact) + "' And DeleteDate Is Null";
 
-				int test = DoCmd(cmdSql);
-				if (test==0) throw new System.ArgumentException("Alert [" + contact + "] record not updated");
+				int rows = DoCmd(cmdSql);
+				if (rows==0) throw new System.ArgumentException("Alert [" + contact + "] record not updated");
 			}
 			catch(System.Exception e)
 			{
@@ -583,9 +583,9 @@ namespace DRAVIREX
 				// the contact are cleared too.
 				cmd.Append(string.Format(" = NULL WHERE Contact = '{0}'", SqlEscape(contact)));
 
-				int test = base.DoCmd(cmd.ToString());
+				int rows = base.DoCmd(cmd.ToString());
 
-				if (test == 0)
+				if (rows == 0)
 					throw new System.ArgumentException("Date not cleared");
 			}
 			catch (System.Exception e)

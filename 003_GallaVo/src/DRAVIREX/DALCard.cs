@@ -18,20 +18,20 @@ namespace DRAVIREX
 
             try
             {
-                int value = this.getNextCardID();
+                int cardID = this.getNextCardID();
 
-                if (value == 0)
+                if (cardID == 0)
                 {
                     throw new System.ArgumentException("Invalid Card ID");
                 }
 
-                string str = "Insert Into" +
+                string sql = "Insert Into" +
                              " tblCard (CardID,CardType,PartNumber,Descr,Thickness,Mag,Coercivity,Contact,NonContact," + 
                              " XferTempTopSingle,XferTempBotSingle,XferTempTopDouble,XferTempBotDouble," + 
                              " XferSpeedInputSingle,XferSpeedOutputSingle,XferSpeedInputDouble,XferSpeedOutputDouble," + 
                              " LamAdjTopTemp,LamAdjBotTemp,LamAdjSpeed,CalTable,CreateDate)" + 
                              " Values (" +
-                             value.ToString() + "," + 
+                             cardID.ToString() + "," + 
                              cardType.ToString() + ", '" + sqlEscape(partNumber) + "', '" + sqlEscape(descr) + "'," +
                              thickness.ToString() + "," + mag.ToString() + "," + coercivity.ToString() + "," + 
                              contact.ToString() + "," + nonContact.ToString() + "," + 
@@ -42,15 +42,15 @@ namespace DRAVIREX
                              lamAdjTopTemp.ToString() + "," + lamAdjBotTemp.ToString() + "," + lamAdjSpeed.ToString(CultureInfo.InvariantCulture) + "," + 
                              calTable.ToString() + "," + base.GetDateTime() + ")";
 
-                int num2 = base.DoCmd(str);
-                if (num2 == 0)
+                int rows = base.DoCmd(sql);
+                if (rows == 0)
                 {
                     throw new System.ArgumentException("Card [" + descr + "] not added");
                 }
                 
-                this.updateCardID(value);
+                this.updateCardID(cardID);
 
-                newID = value;
+                newID = cardID;
             }
             catch (Exception ex)
             {
@@ -88,10 +88,10 @@ namespace DRAVIREX
         {
             try
             {
-                int num = base.DoCmd("Delete tblQueueCard Where CardID = " + cardID.ToString());
+                int rows = base.DoCmd("Delete tblQueueCard Where CardID = " + cardID.ToString());
 
-                num += base.DoCmd("Update tblCard Set DeleteDate = " + base.GetDateTime() + " Where CardID = " + cardID.ToString());
-                if (num == 0)
+                rows += base.DoCmd("Update tblCard Set DeleteDate = " + base.GetDateTime() + " Where CardID = " + cardID.ToString());
+                if (rows == 0)
                 {
                     throw new System.ArgumentException("Card not deleted");
                 }
@@ -105,27 +105,27 @@ namespace DRAVIREX
 
         private int getNextCardID()
         {
-            int num = 0;
-            int num2 = 0;
+            int nextID = 0;
+            int storedID = 0;
             try
             {
                 using (DataSet dataSet = base.DataSetFill("Select Max(CardID) As m From tblCard", "gncid"))
                 {
                     if (dataSet != null)
                     {
-                        num = Globals.ConvertDataType<int>(dataSet.Tables[0].Rows[0][0]);
+                        nextID = Globals.ConvertDataType<int>(dataSet.Tables[0].Rows[0][0]);
                     }
                 }
-                num2 = new DALID().GetID("card");
-                num = System.Math.Max(num, num2);
-                num++;
+                storedID = new DALID().GetID("card");
+                nextID = System.Math.Max(nextID, storedID);
+                nextID++;
             }
             catch (Exception ex)
             {
                 Logger.WriteToLog(ex.ToString(), Logger.LogLevel.Error);
                 throw;
             }
-            return num;
+            return nextID;
         }
 
         internal int GetLastCardID()
@@ -226,24 +226,24 @@ namespace DRAVIREX
             DataSet result = null;
             try
             {
-                string str = "Select * From tblCard Where DeleteDate Is Null ";
+                string sql = "Select * From tblCard Where DeleteDate Is Null ";
                 switch (orderBy)
                 {
                     case CARD_ORDER_BY.CardType:
-                        str += "Order By tblCard.CardType ";
+                        sql += "Order By tblCard.CardType ";
                         break;
                     case CARD_ORDER_BY.Descr:
-                        str += "Order By tblCard.Descr ";
+                        sql += "Order By tblCard.Descr ";
                         break;
                     case CARD_ORDER_BY.CardID:
-                        str += "Order By tblCard.CardID ";
+                        sql += "Order By tblCard.CardID ";
                         break;
                 }
                 if (orderType == ORDER_TYPE.Descending)
                 {
-                    str += "DESC";
+                    sql += "DESC";
                 }
-                result = base.DataSetFill(str, "getcardlist");
+                result = base.DataSetFill(sql, "getcardlist");
             }
             catch (Exception ex)
             {

@@ -2376,8 +2376,8 @@ namespace DRAVIREX
 		private void copyBkupData(string cnStrDest, DataTable dtSrc, int iRow, string sql)
 		{
 			DataRow dr = null;
-			string value32 = string.Empty;
-			string value64 = string.Empty;
+			string cellText = string.Empty;
+			string columnName = string.Empty;
 			try
 			{
 				using (SQLiteConnection cn = new SQLiteConnection(cnStrDest))
@@ -2404,7 +2404,7 @@ namespace DRAVIREX
 
 									foreach (DataColumn dc in dtSrc.Columns)
 									{
-										value64 = dc.ColumnName;
+										columnName = dc.ColumnName;
 										switch (dc.DataType.ToString())
 										{
 											// Int16 and Int32 values go through text and back to
@@ -2412,18 +2412,18 @@ namespace DRAVIREX
 											// target.
 											case "System.Int32":
 											case "System.Int16":
-												value32 = dtSrc.Rows[iRow][value64].ToString();
-												dr[value64] = dtSrc.Rows[iRow].IsNull(value64) ? (object)DBNull.Value : System.Convert.ToInt32(value32);
+												cellText = dtSrc.Rows[iRow][columnName].ToString();
+												dr[columnName] = dtSrc.Rows[iRow].IsNull(columnName) ? (object)DBNull.Value : System.Convert.ToInt32(cellText);
 												break;
 											// DateTime values are passed through unchanged, so
 											// DBNull stays null in the target.
 											case "System.DateTime":
-												dr[value64] = dtSrc.Rows[iRow][value64];
+												dr[columnName] = dtSrc.Rows[iRow][columnName];
 												break;
 											default:
 												// Every other type is stored as text, and DBNull
 												// turns into an empty string.
-												dr[value64] = dtSrc.Rows[iRow][value64].ToString();
+												dr[columnName] = dtSrc.Rows[iRow][columnName].ToString();
 												break;
 										}
 									}
@@ -2434,11 +2434,11 @@ namespace DRAVIREX
 								{
 									foreach (DataColumn dc in dtSrc.Columns)
 									{
-										value64 = dc.ColumnName;
+										columnName = dc.ColumnName;
 										// On update all columns are copied as they are, with no
 										// type conversion and DBNull kept as null, unlike the
 										// insert path.
-										ds.Tables[0].Rows[0][value64] = dtSrc.Rows[iRow][value64];
+										ds.Tables[0].Rows[0][columnName] = dtSrc.Rows[iRow][columnName];
 									}
 									adapter.Update(ds.Tables[0]);
 								}
@@ -2468,8 +2468,8 @@ namespace DRAVIREX
 		private void copyRestoreData(DataTable dtSrc, int iRow, string sql, bool overwrite)
 		{
 			DataRow dr = null;
-			string value32 = string.Empty;
-			string value64 = string.Empty;
+			string cellText = string.Empty;
+			string columnName = string.Empty;
 			try
 			{
 				using (DataSet ds = new DataSet())
@@ -2489,19 +2489,19 @@ namespace DRAVIREX
 
 							foreach (DataColumn dc in dtSrc.Columns)
 							{
-								value64 = dc.ColumnName;
+								columnName = dc.ColumnName;
 								switch (dc.DataType.ToString())
 								{
 									case "System.Int32":
 									case "System.Int16":
-										value32 = dtSrc.Rows[iRow][value64].ToString();
-										dr[value64] = dtSrc.Rows[iRow].IsNull(value64) ? (object)DBNull.Value : System.Convert.ToInt32(value32);
+										cellText = dtSrc.Rows[iRow][columnName].ToString();
+										dr[columnName] = dtSrc.Rows[iRow].IsNull(columnName) ? (object)DBNull.Value : System.Convert.ToInt32(cellText);
 										break;
 									case "System.DateTime":
-										dr[value64] = dtSrc.Rows[iRow][value64];
+										dr[columnName] = dtSrc.Rows[iRow][columnName];
 										break;
 									default:
-										dr[value64] = dtSrc.Rows[iRow][value64].ToString();
+										dr[columnName] = dtSrc.Rows[iRow][columnName].ToString();
 										break;
 								}
 							}

@@ -711,7 +711,7 @@ namespace DRAVIREX
 		/// </summary>
 		private int getNextJobDataID() {
 			int ret = 0;
-			int bllID = 0;
+			int storedID = 0;
 			try {
 				using (DataSet ds = DataSetFill("Select Max(JobDataID) As m From tblJobData", "gnjdid"))
 				{
@@ -719,11 +719,11 @@ namespace DRAVIREX
 				}
 
 				DALID dalID = new DALID();
-				bllID = dalID.GetID("jobdata");
+				storedID = dalID.GetID("jobdata");
 
 				// Taking the maximum keeps the ID above any value DALID has already recorded, even
 				// when tblJobData holds lower IDs or is empty.
-				ret = Math.Max(ret, bllID);
+				ret = Math.Max(ret, storedID);
 
 				ret++;
 			}

@@ -39,8 +39,8 @@ namespace DRAVIREX
                 if ( ID == 0 )
                     throw new ArgumentException( "Invalid Log Event ID" );
                 string cmd = "Insert Into tblLogEvent (LogEventID, UserID, Alias, Category, ActionType, Descr, LogDate) Values (" + ID.ToString() + "," + userID.ToString() + ",'" + escapeSql( alias ) + "'," + category.ToString() + "," + actionType.ToString() + ",'" + escapeSql( descr ) + "'," + GetDateTime() + ")";
-                int st = DoCmd( cmd );
-                if ( st == 0 )
+                int rows = DoCmd( cmd );
+                if ( rows == 0 )
                     throw new ArgumentException( "Printer Event not added [" + alias + "]" );
 
                 updateLogEventID( ID );
@@ -502,8 +502,8 @@ namespace DRAVIREX
                 if ( id == 0 )
                     throw new ArgumentException( "Invalid Log User ID" );
                 string cmd = "Insert Into tblLogUser(LogUserID, UserID, Role, ActionType, LogDate) Values (" + id.ToString() + "," + userID.ToString() + "," + role.ToString() + "," + actionType.ToString() + "," + GetDateTime() + ")"; 
-                int st = DoCmd( cmd );
-                if ( st == 0 )
+                int rows = DoCmd( cmd );
+                if ( rows == 0 )
                     throw new ArgumentException( "User login Event not added" );
                 updateLogUserID( id );
                 bRet = true;

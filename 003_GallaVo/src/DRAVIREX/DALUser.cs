@@ -16,24 +16,24 @@ namespace DRAVIREX
 
             try
             {
-                int value = this.getNextUserID();
+                int userID = this.getNextUserID();
 
-                if (value == 0)
+                if (userID == 0)
                 {
                     throw new ArgumentException("Invalid User ID");
                 }
 
-                string str = "Insert Into tblUser (UserID,UserName,Password,DisplayName,Role,Email,Phone,MobilePhone,CreateDate)" +
-                             " Values (" + value.ToString() + ",'" + sqlEscape(userName) + "','" + sqlEscape(password) + "','" + sqlEscape(displayName) + "'," + role.ToString() + ",'" +
+                string sql = "Insert Into tblUser (UserID,UserName,Password,DisplayName,Role,Email,Phone,MobilePhone,CreateDate)" +
+                             " Values (" + userID.ToString() + ",'" + sqlEscape(userName) + "','" + sqlEscape(password) + "','" + sqlEscape(displayName) + "'," + role.ToString() + ",'" +
                              sqlEscape(email) + "','" + sqlEscape(phone) + "','" + sqlEscape(mobilePhone) + "'," + base.GetDateTime() + ")";
 
-                int num2 = base.DoCmd(str);
-                if (num2 == 0)
+                int rows = base.DoCmd(sql);
+                if (rows == 0)
                 {
                     throw new System.ArgumentException("User [" + userName + "] not added");
                 }
                 
-                this.updateUserID(value);
+                this.updateUserID(userID);
 
                 result = true;
             }
@@ -70,8 +70,8 @@ namespace DRAVIREX
         {
             try
             {
-                int num = base.DoCmd("Update tblUser Set DeleteDate = " + base.GetDateTime() + " Where UserID = " + userID.ToString());
-                if (num == 0)
+                int rows = base.DoCmd("Update tblUser Set DeleteDate = " + base.GetDateTime() + " Where UserID = " + userID.ToString());
+                if (rows == 0)
                 {
                     throw new System.ArgumentException("::User not deleted");
                 }
@@ -85,26 +85,26 @@ namespace DRAVIREX
 
         private int getNextUserID()
         {
-            int num = 0;
-            int num2 = 0;
+            int nextID = 0;
+            int storedID = 0;
             try
             {
                 using (DataSet dataSet = base.DataSetFill("Select Max(UserID) As m From tblUser", "getnextuserid"))
                 {
                     if (dataSet != null)
                     {
-                        num = Globals.ConvertDataType<int>(dataSet.Tables[0].Rows[0][0]);
+                        nextID = Globals.ConvertDataType<int>(dataSet.Tables[0].Rows[0][0]);
                     }
                 }
-                num2 = new DALID().GetID("user");
-                num = System.Math.Max(num, num2);
-                num++;
+                storedID = new DALID().GetID("user");
+                nextID = System.Math.Max(nextID, storedID);
+                nextID++;
             }
             catch (Exception ex)
             {
                 Logger.WriteToLog(ex.ToString(), Logger.LogLevel.Error);
             }
-            return num;
+            return nextID;
         }
 
         internal int GetLastUserID()
@@ -264,36 +264,36 @@ namespace DRAVIREX
 
         public int UpdateField(int userID, USER_FIELD field, object value)
         {
-            int num = 0;
+            int rows = 0;
             try
             {
                 if (value == null)
                 {
                     throw new System.ArgumentException("Invalid Value");
                 }
-                string text = string.Format("Update tblUser Set {0} = ", field.ToString());
+                string sql = string.Format("Update tblUser Set {0} = ", field.ToString());
 
                 switch (value.GetType().ToString())
                 {
                     case "System.String":
-                        text = text + "'" + sqlEscape(value.ToString()) + "',";
+                        sql = sql + "'" + sqlEscape(value.ToString()) + "',";
                         break;
                     case "System.Boolean":
-                        text += value.Equals(true) ? "1," : "0,";
+                        sql += value.Equals(true) ? "1," : "0,";
                         break;
                     default:
-                        text = text + value.ToString() + ",";
+                        sql = sql + value.ToString() + ",";
                         break;
                 }
-                text = text + " UpdtDate = " + base.GetDateTime() + " Where UserID = " + userID.ToString();
-                num = base.DoCmd(text);
+                sql = sql + " UpdtDate = " + base.GetDateTime() + " Where UserID = " + userID.ToString();
+                rows = base.DoCmd(sql);
             }
             catch (Exception ex)
             {
                 Logger.WriteToLog(ex.ToString(), Logger.LogLevel.Error);
                 throw;
             }
-            return num;
+            return rows;
         }
 
         public void ClearDate(string userName, JOB_DATE jobDate)
