@@ -198,8 +198,8 @@ namespace EVVIFEN {
                     bool loaded = false;
 
                     try {
-                        string registryPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString();
-                        string zxpPath = String.Format(@"{0}\Fabrikam Labs\Enterprise\ZXP\Common", registryPath);
+                        string programDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString();
+                        string zxpPath = String.Format(@"{0}\Fabrikam Labs\Enterprise\ZXP\Common", programDataPath);
                         string lutsFilePath = String.Format(@"{0}\LUTS.txt", zxpPath);
                         string lutsKDFilePath = String.Format(@"{0}\LUTSKD.txt", zxpPath);
                         string processParamsFilePath = String.Format(@"{0}\ProcessParams.txt", zxpPath);
@@ -716,8 +716,8 @@ namespace EVVIFEN {
                             if (jobStatusStack[actionID].errorCode == 0) {
                                 // Unlike the colour panels, K and overlay end with a card position
                                 // argument (I, IV) taken from the caller.
-                                string kmisCommand = String.Format("I {0}", crdPos);
-                                sendCommand(kmisCommand, out responseStr, false, out jobStatusStack[actionID].errorCode);
+                                string panelCommand = String.Format("I {0}", crdPos);
+                                sendCommand(panelCommand, out responseStr, false, out jobStatusStack[actionID].errorCode);
                             }
                         }
                     } else {
@@ -748,8 +748,8 @@ namespace EVVIFEN {
                             readResponse(out responseStr, out jobStatusStack[actionID].errorCode);
 
                             if (jobStatusStack[actionID].errorCode == 0) {
-                                string kmisCommand = "IS 3";
-                                sendCommand(kmisCommand, out responseStr, false, out jobStatusStack[actionID].errorCode);
+                                string panelCommand = "IS 3";
+                                sendCommand(panelCommand, out responseStr, false, out jobStatusStack[actionID].errorCode);
                             }
                         }
                     } else {
@@ -776,8 +776,8 @@ namespace EVVIFEN {
                             readResponse(out responseStr, out jobStatusStack[actionID].errorCode);
 
                             if (jobStatusStack[actionID].errorCode == 0) {
-                                string kmisCommand = String.Format("IV {0}", crdPos);
-                                sendCommand(kmisCommand, out responseStr, false, out jobStatusStack[actionID].errorCode);
+                                string panelCommand = String.Format("IV {0}", crdPos);
+                                sendCommand(panelCommand, out responseStr, false, out jobStatusStack[actionID].errorCode);
                             }
                         }
                     } else {

@@ -112,12 +112,12 @@ namespace EVVIFEN
                   convertToLandscape(ref jobData[i].graphicData);
                 }
 
-                int networkSX = 0;
-                int networkSY = 0;
-                getImageWidthAndHeight(jobData[i].graphicData, out networkSX, out networkSY);
+                int imageWidth = 0;
+                int imageHeight = 0;
+                getImageWidthAndHeight(jobData[i].graphicData, out imageWidth, out imageHeight);
                 // Anything wider than 1024 or taller than 640 pixels is cropped from the top-left
                 // corner. For example, a 1100x700 image keeps only its 1024x640 origin region.
-                if (networkSX > 1024 || networkSY > 640)
+                if (imageWidth > 1024 || imageHeight > 640)
                 {
                   cropImage(ref gr, ref jobData[i]);
                 }
@@ -219,10 +219,10 @@ namespace EVVIFEN
                     convertToLandscape(ref jobData[i].graphicData);
                   }
 
-                  int networkSX = 0;
-                  int networkSY = 0;
-                  getImageWidthAndHeight(jobData[i].graphicData, out networkSX, out networkSY);
-                  if (networkSX > 1024 || networkSY > 640)
+                  int imageWidth = 0;
+                  int imageHeight = 0;
+                  getImageWidthAndHeight(jobData[i].graphicData, out imageWidth, out imageHeight);
+                  if (imageWidth > 1024 || imageHeight > 640)
                   {
                     cropImage(ref gr, ref jobData[i]);
                   }
@@ -312,10 +312,10 @@ namespace EVVIFEN
                     convertToLandscape(ref jobData[i].graphicData);
                   }
 
-                  int networkSX = 0;
-                  int networkSY = 0;
-                  getImageWidthAndHeight(jobData[i].graphicData, out networkSX, out networkSY);
-                  if (networkSX > 1024 || networkSY > 640)
+                  int imageWidth = 0;
+                  int imageHeight = 0;
+                  getImageWidthAndHeight(jobData[i].graphicData, out imageWidth, out imageHeight);
+                  if (imageWidth > 1024 || imageHeight > 640)
                   {
                     cropImage(ref gr, ref jobData[i]);
                   }

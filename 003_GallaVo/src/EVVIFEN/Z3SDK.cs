@@ -370,7 +370,7 @@ namespace EVVIFEN
 
             public int GetPrinterStatus(ref PrinterStatusStruct ps)
             {                          
-                int JS = 0;
+                int jobCount = 0;
                 
                 // Every job counter except jobsActive stays at -1, because only jobsActive is
                 // filled in below.
@@ -480,13 +480,13 @@ namespace EVVIFEN
                 {
                     // This runs even after an exception, so jobsActive is always the job count. An
                     // exception from getJobCount escapes this method.
-                    JS = getJobCount();
-                    ps.jobsActive = JS;
+                    jobCount = getJobCount();
+                    ps.jobsActive = jobCount;
                 }    
 
                 // The return value is the active job count, not the error code. The error is
                 // reported in ps.error.
-                return JS;
+                return jobCount;
             }
 
             /// <summary>

@@ -595,12 +595,12 @@ namespace EVVIFEN
 
                             if (err == 0)
                             {
-                                String temp = System.Text.Encoding.ASCII.GetString(recieveBuffer, 0, dataRecieved);
+                                String reply = System.Text.Encoding.ASCII.GetString(recieveBuffer, 0, dataRecieved);
                                 // Trailing or leading NUL characters are stripped so the status
                                 // parser sees only text.
-                                respData = temp.Trim(new char[] { '\0' });
-                                string err_msg = string.Format("ZPLSDK:readResponse - response: {0}", respData);
-                                Logger.WriteToLog(err_msg, Logger.LogLevel.Debug);
+                                respData = reply.Trim(new char[] { '\0' });
+                                string logMsg = string.Format("ZPLSDK:readResponse - response: {0}", respData);
+                                Logger.WriteToLog(logMsg, Logger.LogLevel.Debug);
                             }
                         }
                     }

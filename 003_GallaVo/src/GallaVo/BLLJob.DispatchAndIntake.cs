@@ -324,12 +324,12 @@ namespace GallaVo
                     {
                         // The status service manages all queues, so the queue name
                         // is obtained from the current job by using zpsActionID...
-                        JOB_REC pj = new JOB_REC();
+                        JOB_REC jobRec = new JOB_REC();
                         // The queue name is looked up from the job because one status pass serves
                         // every queue.
-                        GetJobRec(zpsActionID, ref pj);
+                        GetJobRec(zpsActionID, ref jobRec);
 
-                        Logger.WriteToLog(string.Format("BLLJob:Status - queueName: {0}", pj.queueName)
+                        Logger.WriteToLog(string.Format("BLLJob:Status - queueName: {0}", jobRec.queueName)
                                             , Logger.LogLevel.Debug);
 
 
@@ -339,12 +339,12 @@ namespace GallaVo
 
                         using (BLLQueue queue = new BLLQueue())
                         {
-                            jobCount = queue.JobList(pj.queueName, JOB_STATE.Active, ref jl);
+                            jobCount = queue.JobList(jobRec.queueName, JOB_STATE.Active, ref jl);
                         }
 
                         // For debug...
                         Logger.WriteToLog(string.Format("BLLJob:Status - {0} active jobs in queue:{1}"
-                                                        , jobCount, pj.queueName),
+                                                        , jobCount, jobRec.queueName),
                                           Logger.LogLevel.Debug);
 
                         // Any jobs in queue?
@@ -662,7 +662,7 @@ namespace GallaVo
                             int cnt = 0;
                             int refCnt = 0;
 
-                            ZBRFile dal = new ZBRFile();
+                            ZBRFile fileStore = new ZBRFile();
 
                             // Get side list...
                             JOB_SIDE_REC[] js = null;
@@ -710,11 +710,11 @@ namespace GallaVo
                                                 {
                                                     if (isZpl == false)
                                                     {
-                                                        dal.DeleteData(zpsActionID, dataRec.reference);
+                                                        fileStore.DeleteData(zpsActionID, dataRec.reference);
                                                     }
                                                     else
                                                     {
-                                                        dal.DeleteZPLData(zpsActionID, dataRec.reference);
+                                                        fileStore.DeleteZPLData(zpsActionID, dataRec.reference);
                                                     }
                                                 }
                                             }
@@ -897,7 +897,7 @@ namespace GallaVo
                                         , short preheat
                                     )
             {
-                ZBRFile dal = null;
+                ZBRFile fileStore = null;
 
                 try
                 {
@@ -938,9 +938,9 @@ namespace GallaVo
                     if (data != null)
                     {
                         // All models except ZPL use BLOBs...
-                        if (dal == null)
+                        if (fileStore == null)
                         {
-                            dal = new ZBRFile();
+                            fileStore = new ZBRFile();
                         }
 
                         // The store used here must match the one processDeleteAfterFlag picks, or
@@ -948,11 +948,11 @@ namespace GallaVo
                         // model match.
                         if (Regex.IsMatch(getModel(zpsActionID), "zpl", RegexOptions.IgnoreCase) == false)
                         {
-                            dal.WriteData(zpsActionID, reference, data);
+                            fileStore.WriteData(zpsActionID, reference, data);
                         }
                         else
                         {
-                            dal.WriteZplData(zpsActionID, reference, data);
+                            fileStore.WriteZplData(zpsActionID, reference, data);
                         }
                     }
                     else
@@ -1001,7 +1001,7 @@ namespace GallaVo
                         _DAL.BeginTransaction();
                     }
 
-                    int iv = verify ? 1 : 0;
+                    int verifyNum = verify ? 1 : 0;
 
                     _DAL.CreateJobMag(zpsActionID
                                                 , track
@@ -1010,7 +1010,7 @@ namespace GallaVo
                                                 , (short)type
                                                 , (short)format
                                                 , (short)coercivity
-                                                , iv
+                                                , verifyNum
                                                 );
                 }
                 catch (Exception ex)

@@ -191,13 +191,13 @@ namespace GallaVo
                                 {
                                     if (!isQueueDeletePending(queueName))
                                     {
-                                        using(DRAVIREX.DALPrinter prnId = new DRAVIREX.DALPrinter())
+                                        using(DRAVIREX.DALPrinter dalPrinter = new DRAVIREX.DALPrinter())
                                         {
                                             // The printer's job date is recorded before the build
                                             // starts. If the build throws, the job-date trail
                                             // still shows this printer was used.
-                                            int iPrnId = prnId.GetPrinterID(printerAlias,true);
-                                            prnId.SetJobDate(iPrnId);
+                                            int printerID = dalPrinter.GetPrinterID(printerAlias,true);
+                                            dalPrinter.SetJobDate(printerID);
                                         }
 
                                         int magCount = 0;
@@ -637,8 +637,8 @@ namespace GallaVo
                             }
                             using (DRAVIREX.DALPrinter prn = new DRAVIREX.DALPrinter())
                             {
-                                int iPrnId = prn.GetPrinterID(printerAlias, true);
-                                prn.SetJobDate(iPrnId);
+                                int printerID = prn.GetPrinterID(printerAlias, true);
+                                prn.SetJobDate(printerID);
                             }
                         }
                     }

@@ -371,7 +371,7 @@ namespace GallaVo
                     if (queueID == 0)
                         throw new ArgumentException("Queue [" + queueName + "] not found");
                     // Convert boolean to integer where necessary
-                    short magNum = (short)sequence;
+                    short sequenceNum = (short)sequence;
                     int magEnabled = (mag) ? 1 : 0;
                     int contactEnabled = (contact) ? 1 : 0;
                     int contactlessEnabled = (contactless) ? 1 : 0;
@@ -384,7 +384,7 @@ namespace GallaVo
                         int lamTopID = mediaAccess.GetMediaID(lamTopDescr);
 
                         // Update the queue row
-                        _DAL.UpdateQueue(queueID, magNum, model, sides, ribbonID, filmID, lamBotID, lamTopID, magEnabled, contactEnabled, contactlessEnabled);
+                        _DAL.UpdateQueue(queueID, sequenceNum, model, sides, ribbonID, filmID, lamBotID, lamTopID, magEnabled, contactEnabled, contactlessEnabled);
                     }
                     // Update the queue encoders
                     _DAL.UpdateQueueEncoders(queueID, magEnabled, contactEnabled, contactlessEnabled);

@@ -121,14 +121,14 @@ namespace GallaVo
                                         ObroRio.Logger.WriteToLog(msg, ObroRio.Logger.LogLevel.Debug);
                                         //printer is busy go for the next printer
                                         if (sdkgen != null) { sdkgen.Dispose(); sdkgen = null; }
-                                        int tempCount = 0;
-                                        using (DRAVIREX.DALJob job = new DRAVIREX.DALJob())
+                                        int activeJobCount = 0;
+                                        using (DRAVIREX.DALJob dalJob = new DRAVIREX.DALJob())
                                         {
-                                            tempCount = job.GetActiveJobsForPrinter(printerIpAddr);
+                                            activeJobCount = dalJob.GetActiveJobsForPrinter(printerIpAddr);
                                         }
                                         // With no active jobs on the last printer, execution falls
                                         // through to scan the rest of the queue in job-date order.
-                                        if (tempCount > 0)
+                                        if (activeJobCount > 0)
                                         {
                                             return String.Empty; //if we have active jobs -> Pending state, allow the GUI to write them off.
                                         }
@@ -183,8 +183,8 @@ namespace GallaVo
                                 // job; it is only logged, so such rows are still tried.
                                 if (!String.IsNullOrEmpty(ds.Tables[0].Rows[i]["JobDate"].ToString()))
                                 {
-                                    string d = Convert.ToDateTime(ds.Tables[0].Rows[i]["JobDate"]).ToString("yyyy-MM-dd HH:mm:ss.ffff");
-                                    msg = String.Format("BLLQueue:GetNextPrinter - printerAlias:{0}, JobDate:{1}", printerIpAddr, d);
+                                    string jobDate = Convert.ToDateTime(ds.Tables[0].Rows[i]["JobDate"]).ToString("yyyy-MM-dd HH:mm:ss.ffff");
+                                    msg = String.Format("BLLQueue:GetNextPrinter - printerAlias:{0}, JobDate:{1}", printerIpAddr, jobDate);
                                     ObroRio.Logger.WriteToLog(msg, ObroRio.Logger.LogLevel.Info);
                                 }
 

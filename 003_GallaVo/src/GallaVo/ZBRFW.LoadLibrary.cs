@@ -23,8 +23,8 @@ namespace GallaVo
             private static Assembly CurrentDomain_AssemblyResolve(Object sender, ResolveEventArgs args)
             {
                 string dllName = args.Name.Split(',')[0] + ".dll";
-                Assembly me = Assembly.GetExecutingAssembly();
-                string[] dlls = me.GetManifestResourceNames();
+                Assembly executingAssembly = Assembly.GetExecutingAssembly();
+                string[] dlls = executingAssembly.GetManifestResourceNames();
                 foreach (string dll in dlls)
                 {
                     // The name is used as a pattern, not a literal. The match is unanchored and
@@ -39,18 +39,18 @@ namespace GallaVo
                     }
                 }
 
-                Assembly emebeddedAssembly = null;
+                Assembly embeddedAssembly = null;
                 try
                 {
-                    using (Stream stream = me.GetManifestResourceStream(dllName))
-                        emebeddedAssembly = (stream != null) ? Assembly.Load(streamToBytes(stream)) : null;
+                    using (Stream stream = executingAssembly.GetManifestResourceStream(dllName))
+                        embeddedAssembly = (stream != null) ? Assembly.Load(streamToBytes(stream)) : null;
                 }
                 catch (Exception e)
                 {
                     string msg = string.Format("CurrentDomain_AssemblyResolve - Error dynamically loading dll:{0}, Exception: {1}", dllName, e.ToString());
                 }
 
-                return emebeddedAssembly;
+                return embeddedAssembly;
             }
 
             private static byte[] streamToBytes(Stream s)
