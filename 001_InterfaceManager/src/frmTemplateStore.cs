@@ -1144,19 +1144,19 @@ namespace InterfaceManager
         /// <returns>Filename without extension</returns>
         public string RemoveExtension(string str)
         {
-            string empty = str;
+            string name = str;
             try
             {
                 // This also drops any directory part, and only the last extension is removed:
                 // "Badge.v2.xml" gives "Badge.v2". A name with no extension comes back unchanged,
                 // and if GetFileNameWithoutExtension throws, the input is returned unchanged.
-                empty = Path.GetFileNameWithoutExtension(str);
+                name = Path.GetFileNameWithoutExtension(str);
             }
             catch
             {
-                empty = str;
+                name = str;
             }
-            return empty;
+            return name;
         }
 
         /// <summary>

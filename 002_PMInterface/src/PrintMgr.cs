@@ -37,8 +37,8 @@ namespace PMInterface
                     // used as a regex pattern against embedded resource names, so "." matches any
                     // character and the match is not anchored.
                     string assemblyName = args.Name.Split(',')[0] + ".dll";
-                    Assembly ass = Assembly.GetExecutingAssembly();
-                    string[] assemblyList = ass.GetManifestResourceNames();
+                    Assembly executingAssembly = Assembly.GetExecutingAssembly();
+                    string[] assemblyList = executingAssembly.GetManifestResourceNames();
                     foreach (string dllname in assemblyList)
                     {
                         // The first resource whose name contains the pattern wins, so a shorter
@@ -53,7 +53,7 @@ namespace PMInterface
 
                     try
                     {
-                        using (Stream stream = ass.GetManifestResourceStream(assemblyName))
+                        using (Stream stream = executingAssembly.GetManifestResourceStream(assemblyName))
                         {
                             // A null stream returns null, which lets the runtime continue its
                             // normal probing.
@@ -456,16 +456,16 @@ namespace PMInterface
                 RESPONSE ret;
                 try
                 {
-                    string pdf = GetXmlString(filename);
-                    string nm = GetTemplateAttribute(pdf, "template", "name");
-                    if (string.IsNullOrEmpty(nm))
+                    string templateXml = GetXmlString(filename);
+                    string templateName = GetTemplateAttribute(templateXml, "template", "name");
+                    if (string.IsNullOrEmpty(templateName))
                     {
                         throw new ArgumentException("No Template Name");
                     }
 
                     string data = FileRead(filename, true);
 
-                    ret = StoreTemplate(nm, data);
+                    ret = StoreTemplate(templateName, data);
                 }
                 catch (Exception ex)
                 {
@@ -1907,8 +1907,8 @@ namespace PMInterface
                     doc.Load(filename);
 
                     StringWriter sWriter = new StringWriter();
-                    XmlTextWriter xmlTestWriter = new XmlTextWriter(sWriter);
-                    doc.WriteTo(xmlTestWriter);
+                    XmlTextWriter xmlWriter = new XmlTextWriter(sWriter);
+                    doc.WriteTo(xmlWriter);
                     buf = sWriter.ToString();
                 }
                 catch (XmlException ex)

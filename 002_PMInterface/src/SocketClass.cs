@@ -131,22 +131,22 @@ namespace PMInterface
             try
             {
                 int offset = 0;
-                int size2 = receiveBuf.Length;
+                int bytesRemaining = receiveBuf.Length;
                 do
                 {
                     // Receive may return fewer bytes than asked, so the loop keeps reading until
                     // all 4 prefix bytes are in.
                     nBytes = _socket.Receive(receiveBuf, 
                                              offset, 
-                                             size2, 
+                                             bytesRemaining, 
                                              SocketFlags.None);
 
                     if (nBytes > 0)
                     {
                         offset += nBytes;
-                        size2 -= nBytes;
+                        bytesRemaining -= nBytes;
                     }
-                } while (size2 > 0 && nBytes > 0);
+                } while (bytesRemaining > 0 && nBytes > 0);
 
                 // A zero return means the peer closed the connection before the prefix was
                 // complete.
@@ -170,7 +170,7 @@ namespace PMInterface
                 receiveBuf = new byte[Math.Min(dataSize, 65536)];
 
                 nBytes = offset = 0;
-                size2 = dataSize;
+                bytesRemaining = dataSize;
                 _socket.ReceiveBufferSize = receiveBuf.Length;
                 do
                 {
@@ -193,13 +193,13 @@ namespace PMInterface
                     if (nBytes > 0)
                     {
                         offset += nBytes;
-                        size2 -= nBytes;
+                        bytesRemaining -= nBytes;
                     }
                     else
                     {
                         throw (new ArgumentException("No response data"));
                     }
-                } while (size2 > 0);
+                } while (bytesRemaining > 0);
             }
             catch (Exception ex)
             {
