@@ -147,7 +147,7 @@ namespace EVVIFEN
               // The library bitmap is re-decoded and passed through convertToRGB, then re-encoded
               // as BMP. Only the color path does this; mono and overlay data are returned as the
               // library produced them.
-              using (Bitmap bmp = bitmapFromBitmapData((byte[])colorData))
+              using (Bitmap bmp = bitmapFromBitmapData(colorData))
               {
                 convertToRGB(bmp);
                 colorData = bitmapDataFromBitmap(bmp);
@@ -402,7 +402,7 @@ namespace EVVIFEN
           height = 0;
           try
           {
-            using (Bitmap bmp = bitmapFromBitmapData((byte[])imgData))
+            using (Bitmap bmp = bitmapFromBitmapData(imgData))
             {
               width = bmp.Width;
               height = bmp.Height;
@@ -424,7 +424,7 @@ namespace EVVIFEN
         private ZMotifGraphics.ImageOrientationEnum getImageOrientation(byte[] imgData)
         {
           ZMotifGraphics.ImageOrientationEnum imgOrientation = ZMotifGraphics.ImageOrientationEnum.Landscape;
-          using (Bitmap bmp = bitmapFromBitmapData((byte[])imgData))
+          using (Bitmap bmp = bitmapFromBitmapData(imgData))
           {
 
             if (bmp.Height > bmp.Width)
@@ -438,7 +438,7 @@ namespace EVVIFEN
 
         private void convertToLandscape(ref byte[] imgData)
         {
-          using (Bitmap bmp = bitmapFromBitmapData((byte[])imgData))
+          using (Bitmap bmp = bitmapFromBitmapData(imgData))
           {
             if (bmp.Height > bmp.Width)
             {

@@ -504,8 +504,8 @@ namespace EVVIFEN
                 {
                     try
                     {
-                        double newBias = (double)((double)bias / 1000.0);
-                        double newScale = ((double)scale * 0.001) + 1;
+                        double newBias = bias / 1000.0;
+                        double newScale = (scale * 0.001) + 1;
                         if (panel == (int)zbrRaster.Panel.Y || panel == (int)zbrRaster.Panel.C || panel == (int)zbrRaster.Panel.M
                                 || panel == (int)zbrRaster.Panel.K || panel == (int)zbrRaster.Panel.O
                                 || panel == (int)zbrRaster.Panel.OC || panel == (int)zbrRaster.Panel.OM

@@ -658,7 +658,7 @@ namespace EVVIFEN
             private void getActionID(ref int actionID)
             {
                 Interlocked.Increment(ref zxp3ActionID);
-                actionID = (int)zxp3ActionID;
+                actionID = zxp3ActionID;
             }
 
             /// <summary>

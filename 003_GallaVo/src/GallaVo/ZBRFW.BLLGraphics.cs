@@ -152,32 +152,32 @@ namespace GallaVo
                 //----------------------------------------------------
                 public Font BarcodeFont
                 {
-                    set { _graphics.Barcode.Font = (Font)value; }
+                    set { _graphics.Barcode.Font = value; }
                 }
                 //----------------------------------------------------
                 public Double BarRatio
                 {
-                    set { _graphics.Barcode.BarRatio = (Double)value; }
+                    set { _graphics.Barcode.BarRatio = value; }
                 }
                 //----------------------------------------------------
                 public Double BarWidth
                 {
-                    set { _graphics.Barcode.BarWidth = (Double)value; }
+                    set { _graphics.Barcode.BarWidth = value; }
                 }
                 //----------------------------------------------------
                 public Double BarHeight
                 {
-                    set { _graphics.Barcode.BarHeight = (Double)value; }
+                    set { _graphics.Barcode.BarHeight = value; }
                 }
                 //----------------------------------------------------
                 public Double QuietZoneWidth
                 {
-                    set { _graphics.Barcode.QuietZoneWidth = (Double)value; }
+                    set { _graphics.Barcode.QuietZoneWidth = value; }
                 }
                 //----------------------------------------------------
                 public bool DisplayCode
                 {
-                    set { _graphics.Barcode.DisplayCode = (bool)value; }
+                    set { _graphics.Barcode.DisplayCode = value; }
                 }
                 //----------------------------------------------------
                 public Int32 Rotation
@@ -208,7 +208,7 @@ namespace GallaVo
                 //----------------------------------------------------
                 public String ValueToEncode
                 {
-                    set { _graphics.Barcode.ValueToEncode = (String)value; }
+                    set { _graphics.Barcode.ValueToEncode = value; }
                 }
                 //----------------------------------------------------
                 public Int32 CodeAlignment
@@ -218,17 +218,17 @@ namespace GallaVo
                 //----------------------------------------------------
                 public bool AddChecksum
                 {
-                    set { _graphics.Barcode.AddChecksum = (bool)value; }
+                    set { _graphics.Barcode.AddChecksum = value; }
                 }
                 //----------------------------------------------------
                 public bool DisplayChecksum
                 {
-                    set { _graphics.Barcode.DisplayChecksum = (bool)value; }
+                    set { _graphics.Barcode.DisplayChecksum = value; }
                 }
                 //----------------------------------------------------
                 public bool Code39And93Extended
                 {
-                    set { _graphics.Barcode.Code39And93Properties.Extended = (bool)value; }
+                    set { _graphics.Barcode.Code39And93Properties.Extended = value; }
                 }
                 //----------------------------------------------------
                 public Int32 Code128CharacterSet
@@ -245,32 +245,32 @@ namespace GallaVo
                 //----------------------------------------------------
                 public bool EanUpcDisplayGuardBar
                 {
-                    set { _graphics.Barcode.EanUpcProperties.DisplayGuardBar = (bool)value; }
+                    set { _graphics.Barcode.EanUpcProperties.DisplayGuardBar = value; }
                 }
                 //----------------------------------------------------
                 public bool EanUpcLightMarginIndicator
                 {
-                    set { _graphics.Barcode.EanUpcProperties.DisplayLightMarginIndicator = (bool)value; }
+                    set { _graphics.Barcode.EanUpcProperties.DisplayLightMarginIndicator = value; }
                 }
                 //----------------------------------------------------
                 public Double EanUpcGuardBarHeight
                 {
-                    set { _graphics.Barcode.EanUpcProperties.GuardBarHeight = (Double)value; }
+                    set { _graphics.Barcode.EanUpcProperties.GuardBarHeight = value; }
                 }
                 //----------------------------------------------------
                 public String EanUpcSupplementCode
                 {
-                    set { _graphics.Barcode.EanUpcProperties.SupplementCode = (String)value; }
+                    set { _graphics.Barcode.EanUpcProperties.SupplementCode = value; }
                 }
                 //----------------------------------------------------
                 public Double EanUpcSupplementSeparation
                 {
-                    set { _graphics.Barcode.EanUpcProperties.SupplementSeparation = (Double)value; }
+                    set { _graphics.Barcode.EanUpcProperties.SupplementSeparation = value; }
                 }
                 //----------------------------------------------------
                 public Double EanUpcSupplementTopMargin
                 {
-                    set { _graphics.Barcode.EanUpcProperties.SupplementTopMargin = (Double)value; }
+                    set { _graphics.Barcode.EanUpcProperties.SupplementTopMargin = value; }
                 }
                 //----------------------------------------------------
                 public String EanUpcSupplementType
@@ -281,17 +281,17 @@ namespace GallaVo
                 //----------------------------------------------------
                 public Double Pdf417AspectRatio
                 {
-                    set { _graphics.Barcode.Pdf417Properties.AspectRatio = (Double)value; }
+                    set { _graphics.Barcode.Pdf417Properties.AspectRatio = value; }
                 }
                 //----------------------------------------------------
                 public Int32 Pdf417Columns
                 {
-                    set { _graphics.Barcode.Pdf417Properties.Columns = (Int32)value; }
+                    set { _graphics.Barcode.Pdf417Properties.Columns = value; }
                 }
                 //----------------------------------------------------
                 public Int32 Pdf417Rows
                 {
-                    set { _graphics.Barcode.Pdf417Properties.Rows = (Int32)value; }
+                    set { _graphics.Barcode.Pdf417Properties.Rows = value; }
                 }
                 //----------------------------------------------------
                 public String Pdf417CompactionType
@@ -311,22 +311,22 @@ namespace GallaVo
                 //----------------------------------------------------
                 public String Pdf417FileID
                 {
-                    set { _graphics.Barcode.Pdf417Properties.FileID = (String)value; }
+                    set { _graphics.Barcode.Pdf417Properties.FileID = value; }
                 }
                 //----------------------------------------------------
                 public Int32 Pdf417SegmentCount
                 {
-                    set { _graphics.Barcode.Pdf417Properties.SegmentCount = (Int32)value; }
+                    set { _graphics.Barcode.Pdf417Properties.SegmentCount = value; }
                 }
                 //----------------------------------------------------
                 public Int32 Pdf417SegmentIndex
                 {
-                    set { _graphics.Barcode.Pdf417Properties.SegmentIndex = (Int32)value; }
+                    set { _graphics.Barcode.Pdf417Properties.SegmentIndex = value; }
                 }
                 //----------------------------------------------------
                 public bool Pdf417Truncated
                 {
-                    set { _graphics.Barcode.Pdf417Properties.Truncated = (bool)value; }
+                    set { _graphics.Barcode.Pdf417Properties.Truncated = value; }
                 }
                 //----------------------------------------------------
                 public String MicroPDF417Version
@@ -361,12 +361,12 @@ namespace GallaVo
                 //----------------------------------------------------
                 public Double ModuleSize
                 {
-                    set { _graphics.Barcode.QRCodeProperties.ModuleSize = (double)value; }
+                    set { _graphics.Barcode.QRCodeProperties.ModuleSize = value; }
                 }
                 //----------------------------------------------------
                 public String EncodingName
                 {
-                    set { _graphics.Barcode.QRCodeProperties.EncodingName = (string)value; }
+                    set { _graphics.Barcode.QRCodeProperties.EncodingName = value; }
                 }
                 //----------------------------------------------------
                 // methods
