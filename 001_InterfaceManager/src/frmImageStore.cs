@@ -52,7 +52,7 @@ namespace InterfaceManager
         /// <param name="e">Standard event arguments.</param>
         private void btnClose_Click(object sender, EventArgs e)
         {
-            Properties.Settings.Default.nextForm = 1;
+            Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.MAIN;
             Properties.Settings.Default.Save();
             Close();
         }

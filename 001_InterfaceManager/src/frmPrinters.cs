@@ -93,7 +93,7 @@ namespace InterfaceManager
         {
             // The setting is persisted before closing so the application reads it when choosing
             // which screen to open next.
-            InterfaceManager.Properties.Settings.Default.nextForm = 1;
+            InterfaceManager.Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.MAIN;
             InterfaceManager.Properties.Settings.Default.Save();
             this.Close();
         }

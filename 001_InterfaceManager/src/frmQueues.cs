@@ -74,7 +74,7 @@ namespace InterfaceManager
         {
             // The value is saved to user settings so the next-screen choice lasts after the
             // program exits.
-            InterfaceManager.Properties.Settings.Default.nextForm = 1;
+            InterfaceManager.Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.MAIN;
             InterfaceManager.Properties.Settings.Default.Save();
 
             this.Close();

@@ -158,7 +158,7 @@ namespace InterfaceManager
             Cursor.Current = Cursors.Default;
             // nextForm records which button closed the form: 1 for Close or IP Addr, 3 for Images,
             // 4 for Test Print.
-            Properties.Settings.Default.nextForm = 1;
+            Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.MAIN;
             Properties.Settings.Default.Save();
         }
 
@@ -207,7 +207,7 @@ namespace InterfaceManager
                 Cursor.Current = Cursors.Default;
                 // The finally block runs on every path: after Exit, after a "No" answer and after
                 // an error.
-                Properties.Settings.Default.nextForm = 1;
+                Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.MAIN;
                 Properties.Settings.Default.Save();
             }
         }
@@ -228,7 +228,7 @@ namespace InterfaceManager
                     Properties.Settings.Default.templatePath = tbTemplateDirectory.Text;
                 }
                 DialogResult = _dlg;
-                Properties.Settings.Default.nextForm = 3;
+                Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.IMGSTORE;
                 Properties.Settings.Default.Save();
                 Close();
             }
@@ -240,7 +240,7 @@ namespace InterfaceManager
             {
                 Cursor.Current = Cursors.Default;
                 // Repeated in finally so the value is saved even if saving the folder path throws.
-                Properties.Settings.Default.nextForm = 3;
+                Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.IMGSTORE;
                 Properties.Settings.Default.Save();
             }
         }
@@ -271,7 +271,7 @@ namespace InterfaceManager
                     Properties.Settings.Default.templatePath = tbTemplateDirectory.Text;
                 }
                 DialogResult = _dlg;
-                Properties.Settings.Default.nextForm = 4;
+                Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.TEMPLPRINT;
                 Properties.Settings.Default.Save();
                 Close();
             }
@@ -282,7 +282,7 @@ namespace InterfaceManager
             finally
             {
                 Cursor.Current = Cursors.Default;
-                Properties.Settings.Default.nextForm = 4;
+                Properties.Settings.Default.nextForm = (int)NEXT_FORM_STATE.TEMPLPRINT;
                 Properties.Settings.Default.Save();
             }
         }
