@@ -249,20 +249,20 @@ namespace EVVIFEN {
                                     if (!int.TryParse(responseData[4], out jrError)) {
                                         // A non-numeric field 4 is reported as 67, the same code
                                         // used when the status query throws.
-                                        jrError = 67;
+                                        jrError = (int)ErrorMessage.ZBRERR_COMMUNICATION;
                                     }
 
                                     if (jrError == 0) {
                                         if (responseData[0] == "1") {
-                                            jrError = 7;
+                                            jrError = (int)ErrorMessage.ZBRERR_CARD_JAM;
                                         } else if (responseData[1] == "1") {
-                                            jrError = 51;
+                                            jrError = (int)ErrorMessage.ZBRERR_CLEANING;
                                         } else if (responseData[2] == "1") {
-                                            jrError = 35;
+                                            jrError = (int)ErrorMessage.ZBRERR_MAG_ENCODER;
                                         } else if (responseData[2] == "2") {
-                                            jrError = 8;
+                                            jrError = (int)ErrorMessage.ZBRERR_COVER_OPEN;
                                         } else if (responseData[2] == "3") {
-                                            jrError = 1;
+                                            jrError = (int)ErrorMessage.ZBRERR_PRINTER_IDLE;
                                         }
                                     }
 
@@ -272,7 +272,7 @@ namespace EVVIFEN {
                         }
                     } catch (Exception ex) {
                         Logger.WriteToLog(ex.ToString(), Logger.LogLevel.Error);
-                        error = 67;
+                        error = (int)ErrorMessage.ZBRERR_COMMUNICATION;
                     }
                 }
 
@@ -870,7 +870,7 @@ namespace EVVIFEN {
                                     break;
                                 case 17:
                                 case 53:
-                                case 67:
+                                case (int)ErrorMessage.ZBRERR_COMMUNICATION:
                                     ribType = "KRO";
                                     break;
                                 case 30:

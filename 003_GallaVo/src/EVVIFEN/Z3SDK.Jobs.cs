@@ -188,7 +188,7 @@ namespace EVVIFEN
                         {
                             // A reply that is not a 16-bit number becomes error 67, so it throws
                             // instead of reporting false.
-                            iRetVal = 67;
+                            iRetVal = (int)ErrorMessage.ZBRERR_COMMUNICATION;
                         }
                     }
                     if (iRetVal != (int)ErrorMessage.ZBRERR_SUCCESS)

@@ -421,27 +421,27 @@ namespace EVVIFEN
                                         if (strArray[0] == "1")
                                         {
                                             // error
-                                            error = 7;          // Jam
+                                            error = (int)ErrorMessage.ZBRERR_CARD_JAM;
                                         }
                                         else if (strArray[1] == "1")
                                         {
                                             // error
-                                            error = 51;         // Cleaning                                                        
+                                            error = (int)ErrorMessage.ZBRERR_CLEANING;
                                         }
                                         else if (strArray[2] == "1")
                                         {
                                             // error
-                                            error = 35;         // Magnetic encoder Error                                            
+                                            error = (int)ErrorMessage.ZBRERR_MAG_ENCODER;
                                         }
                                         else if (strArray[2] == "2")
                                         {
                                             // error
-                                            error = 8;          // Cover Open                                            
+                                            error = (int)ErrorMessage.ZBRERR_COVER_OPEN;
                                         }
                                         else if (strArray[2] == "3")
                                         {
                                             // error
-                                            error = 1;          // Printer Idle                                            
+                                            error = (int)ErrorMessage.ZBRERR_PRINTER_IDLE;
                                         }
                                         else
                                         {
@@ -458,10 +458,10 @@ namespace EVVIFEN
                                     }
                                 }
                                 else
-                                    error = 67;  // Failed to conv printer status
+                                    error = (int)ErrorMessage.ZBRERR_COMMUNICATION;  // Failed to conv printer status
                             }
                             else
-                                error = 67;  // unknown printer status
+                                error = (int)ErrorMessage.ZBRERR_COMMUNICATION;  // unknown printer status
                         }
                     }
 
@@ -471,7 +471,7 @@ namespace EVVIFEN
                 }
                 catch (Exception ex)
                 {
-                    ps.error = 67; // error
+                    ps.error = (int)ErrorMessage.ZBRERR_COMMUNICATION; // error
                     ps.status = getErrorMessageString(ps.error);
                     string logMsg = string.Format("Z3SDK:GetPrinterStatus - Exception: {0}", ex.ToString());
                     Logger.WriteToLog(logMsg, Logger.LogLevel.Error);
@@ -561,7 +561,7 @@ namespace EVVIFEN
                             {
                                 // panelsRemaining is 0 here, because TryParse sets its output to 0
                                 // when parsing fails.
-                                error = 67; //Communication error
+                                error = (int)ErrorMessage.ZBRERR_COMMUNICATION;
                             }
                         }
                     }
@@ -641,7 +641,7 @@ namespace EVVIFEN
                                 ribDesc = "YMCKOK";
                                 count = 230;
                                 break;
-                            case 67:
+                            case (int)ErrorMessage.ZBRERR_COMMUNICATION:
                                 ribDesc = "KRO";
                                 count = 700;
                                 break;
@@ -657,7 +657,7 @@ namespace EVVIFEN
                     {
                         // A non-numeric reply sets error 67, and ribType is 0 because TryParse
                         // failed.
-                        error = 67;  // Communication error
+                        error = (int)ErrorMessage.ZBRERR_COMMUNICATION;
                     }
                 }
             }
