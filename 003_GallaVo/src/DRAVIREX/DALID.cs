@@ -20,7 +20,7 @@ namespace DRAVIREX
     /// <summary>
     /// All commands target the single row with ID 1, matching rowID below.
     /// </summary>
-    private readonly string whereCmd = String.Format("Where ID = {0}", 1);
+    private readonly string whereCmd = String.Format("Where ID = {0}", rowID);
     private const string insertCmd = "Insert Into tblID (ID";
     private const string updateCmd = "Update tblID Set";
 

@@ -43,7 +43,7 @@ namespace GallaVo
                         sequence = _DAL.GetSequence(queueID);
                         // Sequence 1 means the last printer used is checked first and preferred if
                         // it is still free.
-                        if (sequence == 1)
+                        if (sequence == (short)ObroRio.QUEUE_SEQUENCE.Ordered)
                         {
                             string printerModel = String.Empty;
                             using (BLLPrinter printer = new BLLPrinter())
@@ -160,7 +160,7 @@ namespace GallaVo
                     // sorts newest job first and the equality check below skips that printer;
                     // otherwise it is cleared so no row is skipped and the oldest job date is
                     // tried first.
-                    if (sequence == 1)
+                    if (sequence == (short)ObroRio.QUEUE_SEQUENCE.Ordered)
                         ds = _DAL.dsPrinterList(queueID, ObroRio.PRINTER_ORDER_BY.JobDate, ObroRio.ORDER_TYPE.Descending);
                     else
                     {
@@ -245,7 +245,7 @@ namespace GallaVo
                                         //Check if the printer has any alarms or errors. 
                                         //It's possible to send a job to a printer that's out of cards with certain jobs, we filter those out
                                         if (!(sdkgen.alarm == 0 && printerStatus.error == 0) 
-                                            && !(sequence == 1 && printerStatus.error == 67))
+                                            && !(sequence == (short)ObroRio.QUEUE_SEQUENCE.Ordered && printerStatus.error == 67))
                                         {
                                             msg = String.Format("BLLQueue:GetNextPrinter - Printer {0} is not available, alarm {1}, error {2}", printerIpAddr, sdkgen.alarm, printerStatus.error);
                                             ObroRio.Logger.WriteToLog(msg, ObroRio.Logger.LogLevel.Debug);
