@@ -209,13 +209,13 @@ namespace InterfaceManager
             try
             {
                 lstPMImage.Items.Clear();
-                ArrayList rm = new ArrayList();
+                ArrayList names = new ArrayList();
 
                 pmInterface = new PMInterface.PrintMgr.Interface(_ipAddr, _port);
-                int i = pmInterface.RequestImageList(out rm);
+                int i = pmInterface.RequestImageList(out names);
                 for (int k = 0; k < i; k++)
                 {
-                    lstPMImage.Items.Add(rm[k].ToString());
+                    lstPMImage.Items.Add(names[k].ToString());
                 }
             }
             catch (System.Exception ex)

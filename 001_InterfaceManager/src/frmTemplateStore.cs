@@ -917,16 +917,16 @@ namespace InterfaceManager
             try
             {
                 lstPMTemplate.Items.Clear();
-                ArrayList rm = new ArrayList();
+                ArrayList names = new ArrayList();
 
                 pmInterface = new PMInterface.PrintMgr.Interface(_ipAddr, _port);
                 // The returned count bounds the loop, so it must not exceed the number of entries
-                // placed in rm.
-                int i = pmInterface.RequestTemplateList(out rm);
+                // placed in names.
+                int i = pmInterface.RequestTemplateList(out names);
                 {
                     for (int k = 0; k < i; k++)
                     {
-                        lstPMTemplate.Items.Add(rm[k].ToString());
+                        lstPMTemplate.Items.Add(names[k].ToString());
                     }
                 }
             }

@@ -2391,16 +2391,16 @@ namespace DRAVIREX
 					using (DataSet ds = new DataSet())
 					{
 						using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(sql, cn))
-						using (SQLiteCommandBuilder custCBuilder = new SQLiteCommandBuilder(adapter))
+						using (SQLiteCommandBuilder commandBuilder = new SQLiteCommandBuilder(adapter))
 						{
 							adapter.Fill(ds, "dsfill");
 							if (ds == null) throw new ArgumentException("Backup DataSet was not created");
 
-							using (DataTable dt2 = ds.Tables[0])
+							using (DataTable backupTable = ds.Tables[0])
 							{
-								if (dt2.Rows.Count == 0)
+								if (backupTable.Rows.Count == 0)
 								{
-									dr = dt2.NewRow();
+									dr = backupTable.NewRow();
 
 									foreach (DataColumn dc in dtSrc.Columns)
 									{
@@ -2427,7 +2427,7 @@ namespace DRAVIREX
 												break;
 										}
 									}
-									dt2.Rows.Add(dr);
+									backupTable.Rows.Add(dr);
 									adapter.Update(ds, "dsfill");
 								}
 								else
@@ -2442,8 +2442,8 @@ namespace DRAVIREX
 									}
 									adapter.Update(ds.Tables[0]);
 								}
-							}//END using dt2
-						}//END using custCBuilder
+							}//END using backupTable
+						}//END using commandBuilder
 					}//END using ds
 				}//END using cn
 			}

@@ -174,15 +174,15 @@ namespace EVVIFEN {
                 /// <summary>
                 /// Multi-flip applies only to a YMCKO ribbon where the front has no K image and the
                 /// back has only a K image (no Y, M, C or O). The front's colour and overlay then
-                /// share one pass, and the card is flipped for the back's K. idf and idb must not
-                /// be null.
+                /// share one pass, and the card is flipped for the back's K. imgFront and imgBack must
+                /// not be null.
                 /// </summary>
-                private bool isMultiFlipRequired(string ribbonType, ImageData idf, ImageData idb) {
+                private bool isMultiFlipRequired(string ribbonType, ImageData imgFront, ImageData imgBack) {
                     bool multiFlip = false;
 
                     // YMCOK
-                    if (ribbonType == "YMCKO" && idf.kData == null && idb.yData == null && idb.mData == null &&
-                        idb.cData == null && idb.oData == null && idb.kData != null) {
+                    if (ribbonType == "YMCKO" && imgFront.kData == null && imgBack.yData == null && imgBack.mData == null &&
+                        imgBack.cData == null && imgBack.oData == null && imgBack.kData != null) {
                         multiFlip = true;
                     }
 

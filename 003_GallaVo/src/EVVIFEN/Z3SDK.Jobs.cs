@@ -367,15 +367,15 @@ namespace EVVIFEN
                         // The resolution is fixed at 300 dpi whatever the source image holds.
                         bm.SetResolution(300.0f, 300.0f);
 
-                        ZMTGraphics.ZMotifGraphics.ImageOrientationEnum ioen = ZMTGraphics.ZMotifGraphics.ImageOrientationEnum.Landscape;
+                        ZMTGraphics.ZMotifGraphics.ImageOrientationEnum orientation = ZMTGraphics.ZMotifGraphics.ImageOrientationEnum.Landscape;
                         // A square image counts as landscape. Only a width strictly less than the
                         // height selects portrait.
                         if (bm.Width < bm.Height)
                         {
-                            ioen = ZMTGraphics.ZMotifGraphics.ImageOrientationEnum.Portrait;
+                            orientation = ZMTGraphics.ZMotifGraphics.ImageOrientationEnum.Portrait;
                         }
 
-                        mg.InitGraphics(0, 0, ioen, ZMTGraphics.ZMotifGraphics.RibbonTypeEnum.Color);
+                        mg.InitGraphics(0, 0, orientation, ZMTGraphics.ZMotifGraphics.RibbonTypeEnum.Color);
 
                         if (_imgParams.sharpen != 0)
                         {

@@ -1120,7 +1120,7 @@ namespace GallaVo
             {
                 // A successful Pending or Held cancel sets the result to true here, and a missing
                 // job in either state throws rather than returning false.
-                bool r = false;
+                bool cancelled = false;
 
                 // One state can be cancelled at a time to prevent data loss
                 // ie: Reschedule calls CancelJob for the active job to cancel
@@ -1141,7 +1141,7 @@ namespace GallaVo
                             throw new COMException("Action ID not found", 13003);
                         }
 
-                        r = true;
+                        cancelled = true;
                     }
 
                     // Unlike the Active branch this is not an else, so Pending|Held runs both
@@ -1154,7 +1154,7 @@ namespace GallaVo
                             throw new COMException("Action ID not found", 13003);
                         }
 
-                        r = true;
+                        cancelled = true;
                     }
                 }
                 else
@@ -1168,7 +1168,7 @@ namespace GallaVo
                     throw new ArgumentException(error, "jobState");
                 }
 
-                return r;
+                return cancelled;
             }
 
 
@@ -1183,7 +1183,7 @@ namespace GallaVo
             private bool cancelNonActivePrintJob(JOB_STATE jobState, int zpsActionID)
             {
 
-                bool r = false;
+                bool cancelled = false;
 
                 try
                 {
@@ -1222,22 +1222,22 @@ namespace GallaVo
                                 processDeleteAfterFlag(zpsActionID, "cancelled_by_user", true);
                                 _DAL.SetDate(zpsActionID, JOB_DATE.DeleteDate);
 
-                                r = true;
+                                cancelled = true;
                                 break;
                             }
                             else
                             {
-                                r = false;
+                                cancelled = false;
                             }
                         }
                     }
                     else
                     {
-                        r = false;
+                        cancelled = false;
                     }
 
 
-                    if (!r)
+                    if (!cancelled)
                     {
                         // Not finding the job is turned into an exception, so this method never
                         // actually returns false. CancelPrintJob's own false checks are never
@@ -1251,7 +1251,7 @@ namespace GallaVo
                     throw;
                 }
 
-                return r;
+                return cancelled;
             }
 
 

@@ -64,16 +64,16 @@ namespace GallaVo
                     //-----------------------------------------------
                     // Load the schema definition Xml file
                     //-----------------------------------------------
-                    string dataDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Fabrikam Labs\Enterprise\ZXP\Database\Schema.xml";
+                    string schemaPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Fabrikam Labs\Enterprise\ZXP\Database\Schema.xml";
                     // The schema file is always read from a fixed path under
                     // CommonApplicationData. If the file is missing, File.ReadAllText throws, and
                     // the exception is logged and rethrown.
-                    string schemaFile = System.IO.File.ReadAllText(@dataDir);
+                    string schemaXml = System.IO.File.ReadAllText(@schemaPath);
 
                     //-----------------------------------------------
                     // Parse the data
                     //-----------------------------------------------
-                    XDocument xdoc = XDocument.Parse(schemaFile);
+                    XDocument xdoc = XDocument.Parse(schemaXml);
 
                     //-----------------------------------------------
                     // Get database type
