@@ -5,7 +5,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using GallaVo;
 using GallaVo.ObroRio;
 using Xunit;
@@ -146,5 +148,25 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
         }
 
         Assert.EndsWith("front [] back [] tracks [1=MAGONLY" + model.Last() + ", 2=12345, 3=678]", device.LastCard(address));
+    }
+
+    [Fact]
+    public void Series3_CancelAll_MarksTheUnfinishedJobCancelled()
+    {
+        using (var ops = new ZBRFW.BLLPrinterOps(PrinterDeviceFixture.Series3, "zxp_series_3", 5f))
+        {
+            int actionID;
+            ops.MagDataOnly("CANCEL", "1", "2", out actionID);
+            // The job waits for the printer while this connection holds it; action ID 0 cancels it.
+            var sdk = (EVVIFEN.IZBRSDK)typeof(ZBRFW.BLLPrinterOps).GetField("_sdk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ops);
+            Task cancel = Task.Run(() => sdk.CancelJob(0, true));
+            Thread.Sleep(500);
+            ops.Disconnect();
+            cancel.Wait();
+
+            JOB_STATUS status;
+            ops.GetJobStatus(actionID, out status);
+            Assert.Equal("cancelled_by_user", status.printingStatus);
+        }
     }
 }

@@ -825,6 +825,9 @@ namespace EVVIFEN
                     if (actionID == 0 || MELVARIO.jobStatusStack.ContainsKey(actionID))
                     {
                         bool bRetVal = false;
+                        // The jobs whose status is set below: this one, or with actionID 0 each
+                        // job cancelled on this printer.
+                        List<int> cancelledIDs = new List<int>();
                         if (actionID > 0)
                         {
                             if (MELVARIO.jobStatusStack[actionID].jobComplete ||
@@ -880,45 +883,46 @@ namespace EVVIFEN
                                         if (MELVARIO.jobStatusStack[key].cancelEvent.WaitOne(10000))
                                         {
                                             Logger.WriteToLog("Z3SDK:CancelJob(All) - received cancelEvent", Logger.LogLevel.Debug);
-                                            bRetVal = cancelJob(key);
+                                            if (cancelJob(key)) { cancelledIDs.Add(key); }
                                         }
                                         else
                                         {
                                             string sLog = string.Format("Z3SDK:CancelJob(All) - actionID:{0}, ipAddr:{1} - wait for cancel event timed out.",
                                                 actionID, MELVARIO.jobStatusStack[key].ipAddress);
                                             Logger.WriteToLog(sLog, Logger.LogLevel.Debug);
-                                            bRetVal = true;
+                                            cancelledIDs.Add(key);
                                         }
                                     }
                                 }
                             }
                         }
 
-                        if (bRetVal)
+                        if (bRetVal) { cancelledIDs.Add(actionID); }
+                        foreach (int cancelledID in cancelledIDs)
                         {
                             string sLog = string.Format("Z3SDK:CancelJob - actionID:{0}, ipAddr:{1}, status:{2} - setting status to cancelled.",
-                                actionID, MELVARIO.jobStatusStack[actionID].ipAddress, MELVARIO.jobStatusStack[actionID].status);
+                                cancelledID, MELVARIO.jobStatusStack[cancelledID].ipAddress, MELVARIO.jobStatusStack[cancelledID].status);
                             Logger.WriteToLog(sLog, Logger.LogLevel.Debug);
 
                             // Only update the status if not in alarm_handling...
-                            if (!Regex.IsMatch(MELVARIO.jobStatusStack[actionID].status, "alarm_handling", RegexOptions.IgnoreCase))
+                            if (!Regex.IsMatch(MELVARIO.jobStatusStack[cancelledID].status, "alarm_handling", RegexOptions.IgnoreCase))
                             {
                                 if (byUser)
                                 {
-                                    MELVARIO.jobStatusStack[actionID].status = "cancelled_by_user";
+                                    MELVARIO.jobStatusStack[cancelledID].status = "cancelled_by_user";
                                 }
                                 else
                                 {
-                                    MELVARIO.jobStatusStack[actionID].status = "cancelled_by_error";
+                                    MELVARIO.jobStatusStack[cancelledID].status = "cancelled_by_error";
                                 }
                             }
                             else
                             {
-                                MELVARIO.jobStatusStack[actionID].jobCancelled = true;
+                                MELVARIO.jobStatusStack[cancelledID].jobCancelled = true;
                             }
                             // This makes GetJobStatus report the stored status instead of
                             // in_progress.
-                            MELVARIO.jobStatusStack[actionID].readStatus = true;
+                            MELVARIO.jobStatusStack[cancelledID].readStatus = true;
                         }
                     }
                     else
@@ -930,7 +934,7 @@ namespace EVVIFEN
                 catch (Exception excp)
                 {
                     string sErr = string.Format("Z3SDK:CancelJob - Exception ipAddress{0}, Error:{1}",
-                        MELVARIO.jobStatusStack[actionID].ipAddress, excp.ToString());
+                        _prnAlias, excp.ToString());
                     Logger.WriteToLog(sErr, Logger.LogLevel.Error);
                     throw;
                 }
