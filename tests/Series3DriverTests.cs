@@ -13,12 +13,13 @@ using GallaVo.ObroRio;
 using Xunit;
 
 /// <summary>
-/// Two printer stand-ins (a Series 3 and a Series 8 address), the rasterizer's LUT files in the
-/// folder the driver reads them from.
+/// Three printer stand-ins (a Series 3 and a Series 8 address, and a Series 3 with a KDO ribbon),
+/// the rasterizer's LUT files in the folder the driver reads them from.
 /// </summary>
 public sealed class PrinterDeviceFixture : IDisposable
 {
-    public const string Series3 = "127.0.0.33", Series8 = "127.0.0.38";
+    public const string Series3 = "127.0.0.33", Series8 = "127.0.0.38", Series3Kdo = "127.0.0.36";
+    private static readonly string[] addresses = { Series3, Series8, Series3Kdo };
     private readonly Tests.StandInProcess[] devices;
 
     public PrinterDeviceFixture()
@@ -29,15 +30,15 @@ public sealed class PrinterDeviceFixture : IDisposable
         foreach (string f in new[] { "LUTS.txt", "LUTSKD.txt", "ProcessParams.txt" })
             File.Copy(Path.Combine(dir, f), Path.Combine(common, f), true);
 
-        devices = new[] { Series3, Series8 }.Select(address => new Tests.StandInProcess("PrinterDevice.exe", address)).ToArray();
-        foreach (string address in new[] { Series3, Series8 })
+        devices = addresses.Select(address => new Tests.StandInProcess("PrinterDevice.exe", address, address == Series3Kdo ? "16" : "2")).ToArray();
+        foreach (string address in addresses)
             Tests.StandInProcess.WaitForPort(address, 9100);
     }
 
     /// <summary>The last card the printer at address ejected, as it logged it.</summary>
     public string LastCard(string address)
     {
-        return devices[address == Series3 ? 0 : 1].WaitFor(l => l.Contains(address + " ejected card"));
+        return devices[Array.IndexOf(addresses, address)].WaitFor(l => l.Contains(address + " ejected card"));
     }
 
     public void Dispose()
@@ -134,6 +135,20 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
         }
 
         Assert.Matches(@"front \[Y\[655360 bytes, [1-9]\d* inked\], M\[655360 bytes, [1-9]\d* inked\], C\[655360 bytes, [1-9]\d* inked\]\] back \[K\[655360 bytes, [1-9]\d* inked\]\]", device.LastCard(address));
+    }
+
+    [Fact]
+    public void Series3_KdoRibbon_PrintsA1bppImage()
+    {
+        using (var ops = new ZBRFW.BLLPrinterOps(PrinterDeviceFixture.Series3Kdo, "zxp_series_3", 5f))
+        {
+            int actionID;
+            ops.Print(1, "PVC", PRINT_TYPE.MonoK, Tests.Cards.MonoCard(), out actionID);
+
+            Assert.Equal("done_ok", waitForJob(ops, actionID));
+        }
+
+        Assert.Matches(@"front \[Kd\[655360 bytes, [1-9]\d* inked\]", device.LastCard(PrinterDeviceFixture.Series3Kdo));
     }
 
     [Theory, MemberData(nameof(Printers))]

@@ -20,8 +20,10 @@ namespace PrinterDevice
         private const int UnknownCommand = 99;
         private static readonly string[] panelNames = { "Y", "M", "C", "Kd", "K", "O" };
 
-        // Ribbon 2 is a YMCKO ribbon of 200 panels; the magnetic encoder is installed, stripe on the back.
-        private int ribbonType = 2, ribbonRemaining = 200, preFeed, cardNumber;
+        // The ribbon's type code (2 is a YMCKO ribbon) and its 200 panels; the magnetic encoder is
+        // installed, stripe on the back.
+        public int RibbonType = 2;
+        private int ribbonRemaining = 200, preFeed, cardNumber;
         private readonly string[] magBuffer = new string[4];
         private Card card;
         public readonly List<Card> Cards = new List<Card>();
@@ -165,7 +167,7 @@ namespace PrinterDevice
                     reply = f.Length > 1 && f[1] == "20" ? "1" : "0";
                     break;
                 case "!RIBBON":
-                    reply = ribbonType.ToString();
+                    reply = RibbonType.ToString();
                     break;
                 case "!RIBLEN":
                     reply = ribbonRemaining.ToString();

@@ -21,5 +21,22 @@ namespace Tests
                 return ms.ToArray();
             }
         }
+
+        /// <summary>A 1024x640 1bpp card image (BMP, black and white palette): its lower half black.</summary>
+        public static byte[] MonoCard()
+        {
+            const int stride = 128, pixelBytes = stride * 640, offset = 14 + 40 + 8;
+            using (var ms = new MemoryStream())
+            using (var w = new BinaryWriter(ms))
+            {
+                w.Write((short)0x4D42); w.Write(offset + pixelBytes); w.Write(0); w.Write(offset);
+                w.Write(40); w.Write(1024); w.Write(640); w.Write((short)1); w.Write((short)1);
+                w.Write(0); w.Write(pixelBytes); w.Write(0); w.Write(0); w.Write(2); w.Write(0);
+                w.Write(0); w.Write(0xFFFFFF);
+                for (int i = 0; i < pixelBytes; i++)
+                    w.Write((byte)(i < pixelBytes / 2 ? 0x00 : 0xFF));
+                return ms.ToArray();
+            }
+        }
     }
 }

@@ -409,9 +409,20 @@ namespace EVVIFEN
                                         else
                                         {
                                             #region KDO mono
-                                            // On a KDO ribbon, the raw pixel bytes after the
-                                            // header are passed on unchanged. rasterizeMonoData
-                                            // converts them later with ZBRRasterizeKd.
+                                            // On a KDO ribbon, the pixel bytes after the header
+                                            // are passed on. rasterizeMonoData converts them later
+                                            // with ZBRRasterizeKd. A 1bpp image is first expanded
+                                            // to one byte per pixel, which is then read as gray,
+                                            // as an 8bpp image is.
+                                            if (monoData[28] == 1)
+                                            {
+                                                kData = Marshal.AllocHGlobal(tmpArr.Length * 8);
+                                                convert1BppTo1Byte(tmpArr, ref kData, out size);
+                                                tmpArr = new byte[size];
+                                                Marshal.Copy(kData, tmpArr, 0, size);
+                                                Marshal.FreeHGlobal(kData);
+                                                isGray = true;
+                                            }
                                             imgData.kData = new byte[tmpArr.Length];
                                             Array.Copy(tmpArr, imgData.kData, tmpArr.Length);
                                             #endregion
