@@ -90,15 +90,14 @@ namespace DRAVIREX
             try
             {
                 //create the string with password to connect to local database
-                string passConnStr = String.Format("{0};Password={1}", connectionString, ((SQLite3)dbClass).getPassword());
+                string passConnStr = String.Format("{0};Password={1}", connectionString, SQLite3.dbPassword());
                 // Both versions start empty, so a failed read in getSchemaVersion passes an empty
                 // string on to compareVersions.
                 string newVersion = string.Empty;
                 string currVersion = string.Empty;
 
-                // The local SQLite database is always read through SQLite3's password, whatever
-                // dbType is, so dbClass must be castable to SQLite3 even when dbType is SQLClient
-                // or Oracle; otherwise the cast throws and the method returns -1.
+                // The local SQLite database is always read with SQLite3's password, whatever
+                // dbType is.
                 using (System.Data.SQLite.SQLiteConnection sqlitecn = new System.Data.SQLite.SQLiteConnection(passConnStr))
                 {
                     //Open the connection and get the schema version from the local db
@@ -379,11 +378,10 @@ namespace DRAVIREX
             bool returnValue = false;
 
             //create the string with password to connect to local database
-            string passConnStr = String.Format("{0};Password={1}", connectionString, ((SQLite3)dbClass).getPassword());
+            string passConnStr = String.Format("{0};Password={1}", connectionString, SQLite3.dbPassword());
 
-            // dbClass must be castable to SQLite3 for the password, whatever dbType is, as in
-            // CompareSchemaVersions. This cast sits outside the try, so a failure here throws to
-            // the caller instead of returning false.
+            // The local SQLite database is opened with SQLite3's password, whatever dbType is, as
+            // in CompareSchemaVersions.
             using (System.Data.SQLite.SQLiteConnection sqlitecn = new System.Data.SQLite.SQLiteConnection(passConnStr))
             {
                 try

@@ -439,7 +439,7 @@ namespace DRAVIREX
 
         /// <summary>
         /// Static form of getPassword for the create, backup and clean paths, which have no open
-        /// SQLite3 instance.
+        /// SQLite3 instance, and for the schema compare and update of every database type.
         /// </summary>
         internal static string dbPassword()
         {
