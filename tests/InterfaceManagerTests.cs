@@ -148,15 +148,30 @@ namespace Tests
                 Select(pm, "Back");
                 When(f => f is frmTemplatePreview, f => { previews.Add(Get<TextBox>(f, "tbTemplate").Text); f.Close(); });
                 Click(form, "btnPreviewPM");
-                // Delete one; then Delete with no template chosen gets the code's own message.
+                // A file that can no longer be read leaves the stored template in place.
+                File.Delete(Path.Combine(dir, "Front.xml"));
+                Select(host, "Front.xml");
                 Answer("Yes", said);
+                Click(form, "btnStore");
+                Assert.Equal(new[] { "Back", "Front" }, Items(pm).OrderBy(n => n));
+                // Delete both; Front is deleted elsewhere meanwhile, so its delete fails. Then
+                // Delete with no template chosen gets the code's own message.
+                Select(pm, "Back", "Front");
+                When(f => f.GetType().Name == "MessageBoxForm", f =>
+                {
+                    said.Add(Get<string>(f, "msgbox_text"));
+                    new PMInterface.PrintMgr.Interface(Addr, Port).DeleteTemplate("Front");
+                    Answer("Yes", said);
+                    f.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick();
+                });
                 Click(form, "btnDelete");
-                Assert.Equal(new[] { "Front" }, Items(pm));
+                Assert.Empty(Items(pm));
+                Assert.Equal("Delete Failed: Front", Get<Label>(form, "lblProgress").Text);
                 pm.Select();
                 Answer("OK", said);
                 Click(form, "btnDelete");
             });
-            Assert.Equal(new[] { "Do you want to overwrite Front", "Are you sure you want to delete [Back]?", "Template not selected" }, said);
+            Assert.Equal(new[] { "Do you want to overwrite Front", "Do you want to overwrite Front", "Are you sure you want to delete [Back]?", "Are you sure you want to delete [Front]?", "Template not selected" }, said);
             Assert.Contains("name='Front'", previews[0]);
             Assert.Contains("name='Back'", previews[1]);
         }

@@ -355,8 +355,11 @@ namespace InterfaceManager
                         // Overwriting a template
                         if (found)
                         {
-                            // Overwriting is a delete followed by a store. A failure in
-                            // DeleteTemplate throws into the catch below and ends the whole loop.
+                            // Overwriting is a delete followed by a store. The file is read
+                            // first, so an unreadable file throws before the old template is
+                            // deleted. A failure in DeleteTemplate throws into the catch below
+                            // and ends the whole loop.
+                            FileToStr(string.Format("{0}\\{1}", tbTemplateDirectory.Text, filename));
                             DeleteTemplate(templateName);
                         }
                         Refresh();
@@ -454,7 +457,7 @@ namespace InterfaceManager
             }
             catch
             {
-                lblProgressSet("Delete Failed: " + lstPMTemplate.FocusedItem.Text, Color.DarkRed);
+                lblProgressSet("Delete Failed: " + DeletedPMTemplate, Color.DarkRed);
             }
             finally
             {
@@ -739,14 +742,22 @@ namespace InterfaceManager
                             == DialogResult.Yes)
                         {
                             Refresh();
+                            FileToStr(string.Format("{0}\\{1}", tbTemplateDirectory.Text, filename));
                             DeleteTemplate(templateName);
                             Refresh();
-                            StoreTemplate(tbTemplateDirectory.Text, filename);
+                            string responseMessages = StoreTemplate(tbTemplateDirectory.Text, filename);
                             lstPMTemplateInit();
                             _templatesToSelectInLstPM[i] = templateName;
                             i++;
                             lstPMTemplateSelectTheseItems(_templatesToSelectInLstPM);
-                            lblProgressSet("Successful Store: " + templateName, Color.Navy);
+                            if (responseMessages == string.Empty)
+                            {
+                                lblProgressSet("Successful Store: " + templateName, Color.Navy);
+                            }
+                            else
+                            {
+                                MessageBox.Show(responseMessages, "Store Template failed");
+                            }
                         }
                         else
                         {
@@ -764,12 +775,19 @@ namespace InterfaceManager
                         _notFoundDragTemplates.TryGetValue(j, out filename);
                         templateName = RemoveExtension(filename);
                         Refresh();
-                        StoreTemplate(tbTemplateDirectory.Text, filename);
+                        string responseMessages = StoreTemplate(tbTemplateDirectory.Text, filename);
                         lstPMTemplateInit();
                         _templatesToSelectInLstPM[i] = templateName;
                         i++;
                         lstPMTemplateSelectTheseItems(_templatesToSelectInLstPM);
-                        lblProgressSet("Successful Store: " + templateName, Color.Navy);
+                        if (responseMessages == string.Empty)
+                        {
+                            lblProgressSet("Successful Store: " + templateName, Color.Navy);
+                        }
+                        else
+                        {
+                            MessageBox.Show(responseMessages, "Store Template failed");
+                        }
                     }
                     _notFoundDragTemplates = null;
                 }
@@ -1047,15 +1065,14 @@ namespace InterfaceManager
             StreamReader f = null;
             try
             {
-                // Any read failure yields an empty string instead of an exception, so a preview or
-                // store goes ahead with empty data.
+                // A read failure throws, so no preview or store goes ahead with empty data.
                 f = new StreamReader(filename);
                 text = f.ReadToEnd();
                 f.Close();
             }
             catch
             {
-                text = "";
+                throw;
             }
             finally
             {
