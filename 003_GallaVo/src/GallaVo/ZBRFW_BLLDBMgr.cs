@@ -141,9 +141,6 @@ namespace GallaVo
                                 //-----------------------------------------------
                                 var primaryKeyAttribute = from pKey in tbl.Descendants("column").Attributes() where pKey.Name == "primary_key" select pKey;
 
-                                // A column with no attributes is written with no delimiter and no
-                                // closing parenthesis. If such a column is the last one, the
-                                // statement is left unclosed.
                                 if (col.HasAttributes)
                                 {
                                     var attrs = col.Attributes();
@@ -188,48 +185,48 @@ namespace GallaVo
                                                 break;
                                         }
                                     }
+                                }
 
+                                //-----------------------------------------------
+                                // Add column delimiter
+                                //-----------------------------------------------
+                                if (colCount > 0)
+                                {
                                     //-----------------------------------------------
-                                    // Add column delimiter
+                                    // Add single column primary key
                                     //-----------------------------------------------
-                                    if (colCount > 0)
+                                    if (hasPk && primaryKeyAttribute.Count() == 1)
                                     {
-                                        //-----------------------------------------------
-                                        // Add single column primary key
-                                        //-----------------------------------------------
-                                        if (hasPk && primaryKeyAttribute.Count() == 1)
-                                        {
-                                            // Resetting hasPk stops the next column from also
-                                            // being marked as the key.
-                                            tableSql.Append(" PRIMARY KEY");
-                                            hasPk = false;
-                                        }
-
-                                        tableSql.Append(",");
+                                        // Resetting hasPk stops the next column from also
+                                        // being marked as the key.
+                                        tableSql.Append(" PRIMARY KEY");
+                                        hasPk = false;
                                     }
-                                    else
+
+                                    tableSql.Append(",");
+                                }
+                                else
+                                {
+                                    //-----------------------------------------------
+                                    // Add multiple column primary key
+                                    //-----------------------------------------------
+                                    if (hasPk && primaryKeyAttribute.Count() > 1 && primaryKeys != null)
                                     {
-                                        //-----------------------------------------------
-                                        // Add multiple column primary key
-                                        //-----------------------------------------------
-                                        if (hasPk && primaryKeyAttribute.Count() > 1 && primaryKeys != null)
+                                        // The constraint name is taken from the second column,
+                                        // whatever the key columns are, so a table with fewer
+                                        // than two columns throws here.
+                                        tableSql.Append(string.Format(", CONSTRAINT pk_{0} PRIMARY KEY (", columns.ElementAt(1).Value));
+
+                                        for (int i = 0; i < primaryKeys.Length; i++)
                                         {
-                                            // The constraint name is taken from the second column,
-                                            // whatever the key columns are, so a table with fewer
-                                            // than two columns throws here.
-                                            tableSql.Append(string.Format(", CONSTRAINT pk_{0} PRIMARY KEY (", columns.ElementAt(1).Value));
-
-                                            for (int i = 0; i < primaryKeys.Length; i++)
-                                            {
-                                                if (i > 0) { tableSql.Append(","); }
-                                                tableSql.Append(primaryKeys[i]);
-                                            }
-
-                                            tableSql.Append(")");
+                                            if (i > 0) { tableSql.Append(","); }
+                                            tableSql.Append(primaryKeys[i]);
                                         }
 
                                         tableSql.Append(")");
                                     }
+
+                                    tableSql.Append(")");
                                 }
                             }
 
