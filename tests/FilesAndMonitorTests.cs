@@ -83,7 +83,7 @@ public class FilesAndMonitorTests
             try
             {
                 monitorProcess.StandardOutput.ReadLine(); // listening
-                var monitor = new ZBRFW.BLLStatusMonitor { ServerName = "." };
+                var monitor = new ZBRFW.BLLStatusMonitor();
                 Assert.True(monitor.SetPollInterval(15));
                 Assert.True(monitor.SetTimeout(3));
                 Assert.True(monitor.SetRetries(2));

@@ -14,7 +14,7 @@ namespace GallaVo
             private string _srvcName = "Print Status Monitor";
             private string _srvcCntrl = "Print Manager Service Controller";
             /// <summary>
-            /// An empty server name points ServiceController at the local machine; Continue and
+            /// An empty server name means the local machine (see machineName); Continue and
             /// GetStatus refuse it outright.
             /// </summary>
             private string _srvrName = String.Empty;
@@ -29,6 +29,14 @@ namespace GallaVo
                 get { return _srvrName; }
                 set { _srvrName = value; }
             }
+            /// <summary>
+            /// The server name for ServiceController and the pipe, which refuse an empty name:
+            /// "." (the local machine) when none is set.
+            /// </summary>
+            private string machineName
+            {
+                get { return String.IsNullOrEmpty(_srvrName) ? "." : _srvrName; }
+            }
             //---------------------------------------------------------------
             public bool Start()
             {
@@ -36,7 +44,7 @@ namespace GallaVo
 
                 try
                 {
-                    using (ServiceController sc = new ServiceController(_srvcName, _srvrName))
+                    using (ServiceController sc = new ServiceController(_srvcName, machineName))
                     {
                         ServiceControllerStatus status = sc.Status;
                         if (status == ServiceControllerStatus.Stopped)
@@ -68,7 +76,7 @@ namespace GallaVo
 
                 try
                 {
-                    using (ServiceController sc = new ServiceController(_srvcName, _srvrName))
+                    using (ServiceController sc = new ServiceController(_srvcName, machineName))
                     {
                         ServiceControllerStatus status = sc.Status;
                         // A service in a pending state is left alone and the method returns true.
@@ -100,7 +108,7 @@ namespace GallaVo
                 try
                 {
                     ServiceControllerStatus status;
-                    using (ServiceController sc = new ServiceController(_srvcName, _srvrName))
+                    using (ServiceController sc = new ServiceController(_srvcName, machineName))
                     {
                         status = sc.Status;
                     }
@@ -207,7 +215,7 @@ namespace GallaVo
                 {
                     // Wait for connection to the pipe
                     using (var pipeClient = new NamedPipeClientStream(
-                        _srvrName, @"VELNOVOStatusPipe", PipeDirection.InOut))
+                        machineName, @"VELNOVOStatusPipe", PipeDirection.InOut))
                     {
                         // Connect throws TimeoutException after 2000 ms; the exception is caught
                         // below and the method returns false.
@@ -255,7 +263,7 @@ namespace GallaVo
                 {
                     // Wait for connection to the pipe
                     using (var pipeClient = new NamedPipeClientStream(
-                        _srvrName, @"VELNOVOStatusPipe", PipeDirection.InOut))
+                        machineName, @"VELNOVOStatusPipe", PipeDirection.InOut))
                     {
                         pipeClient.Connect(2000); // wait 2 seconds for connection
 
@@ -295,7 +303,7 @@ namespace GallaVo
                 {
                     // Wait for connection to the pipe
                     using (var pipeClient = new NamedPipeClientStream(
-                        _srvrName, @"VELNOVOStatusPipe", PipeDirection.InOut))
+                        machineName, @"VELNOVOStatusPipe", PipeDirection.InOut))
                     {
                         pipeClient.Connect(2000); // wait 2 seconds for connection
 
@@ -336,7 +344,7 @@ namespace GallaVo
                 {
                     // Wait for connection to the pipe
                     using (var pipeClient = new NamedPipeClientStream(
-                        _srvrName, @"VELNOVOStatusPipe", PipeDirection.InOut))
+                        machineName, @"VELNOVOStatusPipe", PipeDirection.InOut))
                     {
                         pipeClient.Connect(2000); // wait 2 seconds for connection
 
@@ -381,7 +389,7 @@ namespace GallaVo
 
                 try
                 {
-                    using (ServiceController sc = new ServiceController(_srvcName, _srvrName))
+                    using (ServiceController sc = new ServiceController(_srvcName, machineName))
                     {
                         // timeout is in milliseconds; WaitForStatus throws TimeoutException when
                         // it runs out, and that is turned into a false return.
