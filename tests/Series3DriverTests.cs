@@ -151,6 +151,26 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
         Assert.Matches(@"front \[Kd\[655360 bytes, [1-9]\d* inked\]", device.LastCard(PrinterDeviceFixture.Series3Kdo));
     }
 
+    [Fact]
+    public void Series3_BackWithOnlyAnOverlayLayer_GetsTheOverlay()
+    {
+        using (var ops = new ZBRFW.BLLPrinterOps(PrinterDeviceFixture.Series3, "zxp_series_3", 5f))
+        {
+            PRINTER_STATUS printer;
+            ops.GetPrinterStatus(out printer); // connects
+            // As BLLJob builds a layer that has no stored file: no data, graphic type NA.
+            var sdk = (EVVIFEN.IZBRSDK)typeof(ZBRFW.BLLPrinterOps).GetField("_sdk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ops);
+            sdk.BuildGraphicLayer(0, (short)PRINT_TYPE.Color, 0, 0, 0, -1, 0, Tests.Cards.Card(Color.Green), 0, 0);
+            sdk.BuildGraphicLayer(1, (short)PRINT_TYPE.Overlay, 0, 0, 0, -1, (short)GRAPHIC_TYPE.NA, null, 0, 0);
+            int actionID;
+            sdk.Print(1, out actionID);
+
+            Assert.Equal("done_ok", waitForJob(ops, actionID));
+        }
+
+        Assert.Matches(@"back \[O\[655360 bytes", device.LastCard(PrinterDeviceFixture.Series3));
+    }
+
     [Theory, MemberData(nameof(Printers))]
     public void MagDataOnly_IsDone(string model, string address)
     {

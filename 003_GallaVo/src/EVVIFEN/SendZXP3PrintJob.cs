@@ -236,7 +236,7 @@ namespace EVVIFEN
 
                             if(getImageData(side, out colorData, out monoData, out ovData, out applyOv))
                             {
-                                if (colorData == null && monoData == null && ovData == null)
+                                if (colorData == null && monoData == null && ovData == null && !applyOv)
                                 {
                                     Logger.WriteToLog(string.Format(
                                     "Z3SDK:SendZXP3PrintJob:rasterizeImage - ipAddress:{0}, No image data for side {1}",
