@@ -195,7 +195,7 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
             // The job waits for the printer while this connection holds it; action ID 0 cancels it.
             var sdk = (EVVIFEN.IZBRSDK)typeof(ZBRFW.BLLPrinterOps).GetField("_sdk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ops);
             Task cancel = Task.Run(() => sdk.CancelJob(0, true));
-            Thread.Sleep(500);
+            Thread.Sleep(1000);
             ops.Disconnect();
             cancel.Wait();
 
