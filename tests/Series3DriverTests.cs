@@ -81,6 +81,12 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
         return status.printingStatus;
     }
 
+    /// <summary>The printer driver that BLLPrinterOps drives, for the calls BLLJob makes on it directly.</summary>
+    private static EVVIFEN.IZBRSDK sdkOf(ZBRFW.BLLPrinterOps ops)
+    {
+        return (EVVIFEN.IZBRSDK)typeof(ZBRFW.BLLPrinterOps).GetField("_sdk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ops);
+    }
+
     [Theory, MemberData(nameof(Printers))]
     public void Connect_ReadsReadyStatus(string model, string address)
     {
@@ -159,7 +165,7 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
             PRINTER_STATUS printer;
             ops.GetPrinterStatus(out printer); // connects
             // As BLLJob builds a layer that has no stored file: no data, graphic type NA.
-            var sdk = (EVVIFEN.IZBRSDK)typeof(ZBRFW.BLLPrinterOps).GetField("_sdk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ops);
+            var sdk = sdkOf(ops);
             sdk.BuildGraphicLayer(0, (short)PRINT_TYPE.Color, 0, 0, 0, -1, 0, Tests.Cards.Card(Color.Green), 0, 0);
             sdk.BuildGraphicLayer(1, (short)PRINT_TYPE.Overlay, 0, 0, 0, -1, (short)GRAPHIC_TYPE.NA, null, 0, 0);
             int actionID;
@@ -193,7 +199,7 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
             int actionID;
             ops.MagDataOnly("CANCEL", "1", "2", out actionID);
             // The job waits for the printer while this connection holds it; action ID 0 cancels it.
-            var sdk = (EVVIFEN.IZBRSDK)typeof(ZBRFW.BLLPrinterOps).GetField("_sdk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ops);
+            var sdk = sdkOf(ops);
             Task cancel = Task.Run(() => sdk.CancelJob(0, true));
             Thread.Sleep(1000);
             ops.Disconnect();
