@@ -194,12 +194,17 @@ public class Series3DriverTests : IClassFixture<PrinterDeviceFixture>
     [Fact]
     public void Series3_CancelAll_MarksTheUnfinishedJobCancelled()
     {
+        using (var canceller = new ZBRFW.BLLPrinterOps(PrinterDeviceFixture.Series3, "zxp_series_3", 5f))
         using (var ops = new ZBRFW.BLLPrinterOps(PrinterDeviceFixture.Series3, "zxp_series_3", 5f))
         {
+            // The canceller learns the printer, then lets it go: no two threads share a driver.
+            PRINTER_STATUS printerStatus;
+            canceller.GetPrinterStatus(out printerStatus);
+            canceller.Disconnect();
             int actionID;
             ops.MagDataOnly("CANCEL", "1", "2", out actionID);
             // The job waits for the printer while this connection holds it; action ID 0 cancels it.
-            var sdk = sdkOf(ops);
+            var sdk = sdkOf(canceller);
             Task cancel = Task.Run(() => sdk.CancelJob(0, true));
             Thread.Sleep(1000);
             ops.Disconnect();
